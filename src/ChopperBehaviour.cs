@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// One way the chopper moves into position after the cutscene. StartBehaviour may be called again
+/// while a move is running.
+/// </summary>
+public abstract class ChopperBehaviour : MonoBehaviour
+{
+	public abstract void StartBehaviour();
+}

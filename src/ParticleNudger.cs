@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections;
+
+public class ParticleNudger : MonoBehaviour{
+	
+	// this size (sphere) nudges particles toward meters/second
+	public PlayerSpeed nudger;
+	public Transform nudgePos;
+	public float nudgeRadius;
+	public float velocityPerc;
+	// how many particles to control at once
+	public int particleCount;
+	
+	ParticleSystem.Particle[] particels; 	// The Particles
+	public ParticleSystem    particleSys;  	// ParticleSystem
+
+	
+	// Use this for initialization
+	public void DoIT() {
+		// Creates a new Particles with particleCount-amount of space in it
+		particels = new ParticleSystem.Particle[particleCount]; 
+		// Emitts particleCount amount of particles
+		particleSys.Emit(particleCount); 
+		// Starts the action
+		StartCoroutine(DoNudge());
+	}
+	IEnumerator DoNudge() {
+		// Runs until the object is destroyed; calling DoIT again starts a second loop.
+		while(true) {
+			int count = particleSys.GetParticles(particels); //gets the particle
+			for (int i = 0; i < count; i++) {
+				// Only particles inside nudgeRadius get the push. It is added every frame, so
+				// their velocity keeps growing while they stay inside.
+				if (Vector3.Distance(particels[i].position, nudgePos.position) < nudgeRadius) {
+					particels[i].velocity += nudger.velocity * velocityPerc;
+				}
+			}
+			particleSys.SetParticles(particels, count);
+
+			yield return null;
+		}
+	}
+}
