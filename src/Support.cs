@@ -11,9 +11,6 @@ public class Support
 
 	public const string hashKey = "HASH_KEY_PLACEHOLDER";
 
-	private static SHA256 sha = null;
-	private static MD5 md5 = null;
-	
 	private static string webRoot = string.Empty;
 	private static string editorWebRoot = "http://dev.example/project/internal/fb/";
 
@@ -50,23 +47,6 @@ public class Support
 		}
 	}
 
-	private static byte[] GetCrypt(byte[] bytes, Encryption e)
-	{
-		byte[] result = null;
-		switch(e)
-		{
-			case Encryption.MD5:
-				if(md5 == null) { md5 = MD5.Create(); }
-				result = md5.ComputeHash(bytes);
-				break;
-			case Encryption.SHA256:
-				if(sha == null) { sha = new SHA256Managed(); }
-				result = sha.ComputeHash(bytes);
-				break;
-		}
-		return result;
-	}
-
 	public static string GetHash(string data) { return GetHash(data, Encryption.SHA256); }
 	public static string GetHash(string data, Encryption e)
 	{
@@ -76,7 +56,7 @@ public class Support
 		input.Append(Support.hashKey);
 		// The data gets the hash key appended before hashing, so the server must append the same
 		// key.
-		byte[] hash = GetCrypt(Encoding.Default.GetBytes(input.ToString()), e);
+		byte[] hash = global::Encryption.Encrypt(Encoding.Default.GetBytes(input.ToString()), (global::Encryption.Type)e);
 		
 		input.Length = 0;
 		// Each byte becomes two lowercase hex digits, e.g. SHA256 yields 64 characters.
