@@ -25,7 +25,7 @@ public class AudioPlayer : MonoBehaviour {
 	/*
 	 * 	Storage type for fades.
 	 */
-	private struct FadeInfo {
+	public struct FadeInfo {
 		public float targetValue;
 		public float duration;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Object=UnityEngine.Object;
 using System.Collections;
 using System.Collections.Generic;
 

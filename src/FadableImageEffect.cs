@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using FadeInfo = AudioPlayer.FadeInfo;
 
 [ExecuteInEditMode]
 public abstract class FadableImageEffect : ImageEffectBase {
