@@ -1,4 +1,4 @@
-// Stand-in for the Unity 4 engine (UnityEngine): Mathf, Rect, Color, Bounds, Ray, Random and LayerMask.
+// Stand-in for the Unity 4 engine (UnityEngine): Mathf, Rect, Color, Bounds, Random and LayerMask.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,15 +9,10 @@ namespace UnityEngine
 	{
 		public const float PI = 3.14159274f;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
-		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
@@ -47,8 +42,6 @@ namespace UnityEngine
 			return from != to ? Clamp01((value - from) / (to - from)) : 0f;
 		}
 
-		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
-
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
@@ -62,41 +55,7 @@ namespace UnityEngine
 			return current + Sign(target - current) * maxDelta;
 		}
 
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float origTarget = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (origTarget - current > 0f == output > origTarget) {
-				output = origTarget;
-				currentVelocity = (output - origTarget) / deltaTime;
-			}
-			return output;
-		}
-
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-
-		public static float PingPong(float t, float length) { return length - Math.Abs(Repeat(t, length * 2f) - length); }
-
-		public static float DeltaAngle(float current, float target)
-		{
-			float d = Repeat(target - current, 360f);
-			return d > 180f ? d - 360f : d;
-		}
-
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-		}
 	}
 
 	public struct Rect
@@ -157,11 +116,7 @@ namespace UnityEngine
 		}
 
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
 		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-		public static Color operator *(float f, Color a) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-		public static Color operator /(Color a, float f) { return new Color(a.r / f, a.g / f, a.b / f, a.a / f); }
 		public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
 		public static bool operator !=(Color a, Color b) { return !(a == b); }
 		public override bool Equals(object other) { return other is Color && this == (Color)other; }
@@ -197,23 +152,10 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		public bool Intersects(Bounds b)
 		{
 			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
 			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-
-		// Slab test: distance along the ray to where it enters the box (0 when it starts inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 normal;
-			return IntersectRay(ray.origin, ray.direction, out distance, out normal);
 		}
 
 		// Also gives the normal of the entry face (zero when the ray starts inside).
@@ -250,27 +192,9 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Ray
-	{
-		Vector3 m_Origin;
-		Vector3 m_Direction;
-
-		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-	}
-
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		static int m_Seed;
-
-		// Setting the seed restarts the sequence.
-		public static int seed { get { return m_Seed; } set { m_Seed = value; rng = new System.Random(value); } }
-
-		public static float value { get { return (float)rng.NextDouble(); } }
 
 		// min inclusive, max inclusive.
 		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
