@@ -63,9 +63,13 @@ namespace UnityEngine
 
 		internal static Rect ToScreen(Rect r)
 		{
-			Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.xMin, r.yMin, 0f));
-			Vector3 b = matrix.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0f));
-			return new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+			// The bounds of the four transformed corners.
+			float x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
+			foreach (var c in new[] { new Vector3(r.xMin, r.yMin, 0f), new Vector3(r.xMax, r.yMin, 0f), new Vector3(r.xMin, r.yMax, 0f), new Vector3(r.xMax, r.yMax, 0f) }) {
+				Vector3 p = matrix.MultiplyPoint3x4(c);
+				x0 = Mathf.Min(x0, p.x); y0 = Mathf.Min(y0, p.y); x1 = Mathf.Max(x1, p.x); y1 = Mathf.Max(y1, p.y);
+			}
+			return new Rect(x0, y0, x1 - x0, y1 - y0);
 		}
 
 		static Rect Record(string kind, Rect position, string text, Texture image, string style)
