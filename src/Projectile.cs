@@ -35,8 +35,10 @@ public class Projectile : MonoBehaviour
 	//called by whoever instatiates this, before instantiated object's Start()
 	public void AssignTarget(GameObject target)
 	{
-		// Only raises the event. Subscribers registered in Awake receive it, and that runs during
-		// Instantiate.
+		// Aims at the "Target" limb and tracks the player's velocity for the intercept; modules
+		// subscribed in Awake (during Instantiate) receive the event.
+		this.target = target.GetComponentInChildren<LimbLookup>().GetLimb("Target");
+		targetVelocityTracker = target.GetComponentInChildren<PlayerSpeed>().velocityTracker;
 		onTargetAssigned.Invoke(target);
 	}
 	

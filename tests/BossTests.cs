@@ -1,0 +1,224 @@
+// Bosses, camera, audio channel and heat vision, through the real classes and the engine stand-in's frame loop.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class BossTests : IDisposable
+{
+	const float Dt = 1f / 60f;
+
+	public BossTests() { EngineLoop.Reset(); }
+	public void Dispose() { EngineLoop.Reset(); }
+
+	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
+
+	/// <summary>A flying target: LimbLookup with a "Target" limb, PlayerSpeed, a trigger box, moving along its forward.</summary>
+	static GameObject Target(Vector3 position, Vector3 forward, float speed)
+	{
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		player.transform.position = position;
+		player.transform.forward = forward;
+		player.AddComponent<LimbLookup>();
+		GameObject limb = new GameObject("Target");
+		limb.transform.parent = player.transform;
+		limb.transform.localPosition = Vector3.zero;
+		player.AddComponent<PlayerSpeed>().targetPoint = limb.transform;
+		player.AddComponent<SimpleMoveForward>().speed = speed;
+		BoxCollider box = player.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = Vector3.one * 4f;
+		return player;
+	}
+
+	static AudioAsset Sound()
+	{
+		AudioAsset a = ScriptableObject.CreateInstance<AudioAsset>();
+		a.clip = new AudioClip("sound", 1f);
+		return a;
+	}
+
+	static float Angle(Vector3 a, Vector3 b) { return Vector3.Angle(a, b); }
+
+	[Fact]
+	public void MissileLeadsTheTargetAndMeetsIt()
+	{
+		GameObject player = null, prefab = null;
+		EngineLoop.BuildScene(() => {
+			player = Target(Vector3.zero, Vector3.forward, 100f);
+			prefab = new GameObject("Missile");
+			Missile m = prefab.AddComponent<Missile>();
+			m.maxRotation = 100000f;
+			m.missileTrailFX = new GameObject("Trail");
+			m.missileTrailFX.transform.parent = prefab.transform;
+			m.missileExplodeFX = new GameObject("Boom");
+			m.missilePlayer = prefab.AddComponent<AudioPlayer>();
+			m.floatAudio = Sound();
+			EngineLoop.Prefab(prefab);
+		});
+		Frames(5);
+
+		Vector3 start = new Vector3(300f, 0f, 1000f);
+		Missile missile = ((GameObject)UnityEngine.Object.Instantiate(prefab, start, Quaternion.LookRotation(-start))).GetComponent<Missile>();
+		missile.AssignTarget(player);
+		Vector3 targetPos = player.transform.position;
+		Vector3 targetVel = player.GetComponent<PlayerSpeed>().velocity;
+		Assert.True((targetVel - new Vector3(0f, 0f, 100f)).magnitude < 0.5f);
+		Vector3 intercept = Math.FirstOrderIntercept(start, Vector3.zero, missile.projectileSpeed, targetPos, targetVel);
+
+		float distanceAtImpact = -1f;
+		missile.onImpacted.Subscribe(() => { if (distanceAtImpact < 0f) distanceAtImpact = (missile.transform.position - player.transform.position).magnitude; });
+		Frames(1);
+		// Turned onto the intercept course, not at the target's current position.
+		Assert.True(Angle(missile.transform.forward, intercept - start) < 0.5f);
+		Assert.True(Angle(missile.transform.forward, targetPos - start) > 5f);
+
+		for (int i = 0; i < 300 && distanceAtImpact < 0f; i++) Frames(1);
+		Assert.InRange(distanceAtImpact, 0f, 8f);
+	}
+
+	[Fact]
+	public void HomingTurnsOntoTheInterceptAndHits()
+	{
+		GameObject player = null, prefab = null;
+		EngineLoop.BuildScene(() => {
+			player = Target(Vector3.zero, Vector3.right, 80f);
+			prefab = new GameObject("Shot");
+			prefab.AddComponent<Projectile>().projectileSpeed = 250f;
+			Homing homing = prefab.AddComponent<Homing>();
+			homing.activateAfter = 0.2f;
+			homing.maxRotation = 100000f;
+			prefab.AddComponent<BoxCollider>().size = Vector3.one * 2f;
+			EngineLoop.Prefab(prefab);
+		});
+		Frames(5);
+
+		// Launched straight up, away from the target; homing takes over after activateAfter.
+		Vector3 start = new Vector3(0f, 0f, 500f);
+		GameObject shot = (GameObject)UnityEngine.Object.Instantiate(prefab, start, Quaternion.LookRotation(Vector3.up));
+		Projectile projectile = shot.GetComponent<Projectile>();
+		projectile.AssignTarget(player);
+		bool hit = false;
+		projectile.onImpacted.Subscribe(() => hit = true);
+
+		Frames(6);
+		Assert.True(Angle(shot.transform.forward, Vector3.up) < 0.1f);
+		Frames(12);
+		Vector3 here = shot.transform.position;
+		Vector3 intercept = Math.FirstOrderIntercept(here, Vector3.zero, 250f, player.transform.position, player.GetComponent<PlayerSpeed>().velocity);
+		Frames(1);
+		Assert.True(Angle(shot.transform.forward, intercept - here) < 2f);
+
+		for (int i = 0; i < 240 && !hit; i++) Frames(1);
+		Assert.True(hit);
+		Assert.True(Time.time < 4f);
+	}
+
+	static CameraFlyBehindPlayerAfterTheLatterHasFinished Shot(GameObject on, Vector3 position)
+	{
+		CameraFlyBehindPlayerAfterTheLatterHasFinished s = on.AddComponent<CameraFlyBehindPlayerAfterTheLatterHasFinished>();
+		s.FreezeCamera(position, Vector3.forward, Vector3.up);
+		return s;
+	}
+
+	[Fact]
+	public void CameraLayersBlendByWeightAndHardCutsJump()
+	{
+		CameraControl control = null;
+		CameraScript a = null, b = null, c = null;
+		EngineLoop.BuildScene(() => {
+			GameObject system = new GameObject("CameraSystem");
+			control = system.AddComponent<CameraControl>();
+			control.mainCamera = system.AddComponent<Camera>();
+			a = Shot(system, new Vector3(0f, 0f, 0f));
+			b = Shot(system, new Vector3(100f, 0f, 0f));
+			c = Shot(system, new Vector3(0f, 50f, 0f));
+			control.mainScript = a;
+		});
+		Frames(3);
+		Transform cam = control.mainCamera.transform;
+		Assert.True(cam.position.magnitude < 0.01f);
+
+		// A higher layer fading in over 1 s takes its weight from the main layer below it.
+		control.CrossFade(b, 1f, 5);
+		Frames(30);
+		Assert.InRange(cam.position.x, 40f, 60f);
+		Frames(40);
+		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
+
+		// A hard cut on the main layer is hidden by the full layer above; cutting that one to null jumps at once.
+		control.HardCut(c);
+		Frames(1);
+		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
+		control.HardCut(null, 5);
+		Frames(1);
+		Assert.True((cam.position - new Vector3(0f, 50f, 0f)).magnitude < 0.01f);
+		Assert.False(b.playing);
+	}
+
+	[Fact]
+	public void ChannelTakesTheLowestModifierAndFades()
+	{
+		Channel channel = new GameObject("Channel").AddComponent<Channel>();
+		GameObject mute = new GameObject("mute"), duck = new GameObject("duck");
+		float heard = -1f;
+		channel.SubscribeToVolumeChanges(v => heard = v);
+
+		channel.AddVolumeModifier(duck, 0.8f);
+		channel.AddVolumeModifier(mute, 0.3f);
+		Assert.Equal(0.3f, channel.GetVolume());
+		Assert.Equal(0.3f, heard);
+		channel.RemoveVolumeModifier(mute);
+		Assert.Equal(0.8f, channel.GetVolume());
+		channel.RemoveVolumeModifier(duck);
+		Assert.Equal(1f, channel.GetVolume());
+
+		// Fades from the channel's volume on the real clock, so slow motion does not stretch it.
+		Time.timeScale = 0.1f;
+		channel.FadeVolume(mute, 0f, 1f);
+		Frames(30);
+		Assert.InRange(channel.GetVolume(), 0.4f, 0.6f);
+		Frames(31);
+		Assert.Equal(0f, channel.GetVolume());
+		Assert.Equal(0f, heard);
+	}
+
+	static HeatVisionTarget Prop(string name, Vector3 position, Texture2D black, Texture2D selected)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = position;
+		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Outline"));
+		HeatVisionTarget t = go.AddComponent<HeatVisionTarget>();
+		t.black = black;
+		t.selected = selected;
+		return t;
+	}
+
+	[Fact]
+	public void HeatVisionPicksTheTargetInsideItsCone()
+	{
+		Texture2D black = new Texture2D(1, 1), selected = new Texture2D(1, 1);
+		GameObject player = null;
+		HeatVisionTarget ahead = null, aside = null, far = null;
+		EngineLoop.BuildScene(() => {
+			new GameObject("CameraSystem").tag = "CameraSystem";
+			player = new GameObject("Player");
+			player.tag = "Player";
+			HeatVision hv = player.AddComponent<HeatVision>();
+			hv.origin = player.transform;
+			ahead = Prop("ahead", new Vector3(20f, 0f, 200f), black, selected);
+			aside = Prop("aside", new Vector3(200f, 0f, 120f), black, selected);
+			far = Prop("far", new Vector3(0f, 0f, 450f), black, selected);
+		});
+		Frames(4);
+		Assert.Same(selected, ahead.renderer.material.GetTexture("_OutlineColorCode"));
+		Assert.Null(aside.renderer.material.GetTexture("_OutlineColorCode"));
+		Assert.Null(far.renderer.material.GetTexture("_OutlineColorCode"));
+
+		// Turned away: the target leaves the cone and is let go.
+		player.transform.forward = new Vector3(-1f, 0f, 0f);
+		Frames(1);
+		Assert.Same(black, ahead.renderer.material.GetTexture("_OutlineColorCode"));
+	}
+}
