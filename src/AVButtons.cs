@@ -142,6 +142,7 @@ public class AVButtons : MonoBehaviour {
         // the click: unmuted becomes 0, muted becomes 1.
         audioButton.toggled = !audioButton.toggled;
         AudioListener.volume = audioButton.toggled ? 1f : 0f;
+        Channel.GetChannel(Channel.Identifier.MUSIC).AddVolumeModifier(this, AudioListener.volume);
     }
 
     void ToggleFullscreen () {
