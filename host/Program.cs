@@ -146,12 +146,16 @@ public class Commands
 		}
 	}
 
-	/// <summary>Clicks the centre of a Master2D element, else of the last frame's drawn control with that text.</summary>
+	/// <summary>Clicks the centre of a Master2D element, else the point "x,y" (GUI coordinates), else the centre of the last frame's drawn control with that text.</summary>
 	public void Click(string name)
 	{
 		Rect? rect = null;
 		try { rect = Master2D.Rectangle(name); }
 		catch (KeyNotFoundException) { }
+		string[] xy = name.Split(',');
+		float x, y;
+		if (rect == null && xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y)) rect = new Rect(x, y, 0f, 0f);
 		if (rect == null)
 		{
 			for (int i = GUI.drawn.Count - 1; i >= 0 && rect == null; i--)

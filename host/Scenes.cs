@@ -14,7 +14,7 @@ public static partial class Scenes
 		EngineLoop.RegisterLevel("Menu", Menu);
 	}
 
-	/// <summary>The menu: screen manager and every screen, initializers, buttons, session, audio.</summary>
+	/// <summary>The menu: screen manager and every screen, initializers, buttons, session, audio, JS console.</summary>
 	public static void Menu()
 	{
 		GameObject camera = new GameObject("Menu Camera");
@@ -25,6 +25,7 @@ public static partial class Scenes
 		Add<ButtonManager>("ButtonManager", true);
 		Add<GameEvents>("GameEvents", true);
 		Add<SessionManager>("SessionManager", false);
+		Add<JSConsole>("JSConsole", false);
 
 		LevelInitialization init = Add<LevelInitialization>("LevelInitialization", true);
 		init.initializers = new List<Initializer> {
