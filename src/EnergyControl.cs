@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// Energy lives between 0 and 100; every change is clamped into that range.
@@ -7,6 +8,7 @@ public class EnergyControl : MonoBehaviour {
 
     private const float DEFAULT_ENERGY_RECOVERY = 5;
     private const float MAX_ENERGY = 100;
+    private const float SUPER_ENERGY_DURATION = 5;
 
     private float _energy = 100;
     public float energyRecoverySpeed = DEFAULT_ENERGY_RECOVERY;
@@ -35,6 +37,19 @@ public class EnergyControl : MonoBehaviour {
         return _energy < MAX_ENERGY;
     }
 
+    /// <summary>
+    /// Keeps energy full for SUPER_ENERGY_DURATION seconds, so boosting costs nothing meanwhile; a
+    /// second pickup restarts the time.
+    /// </summary>
     public void StartSuperEnergyConserver() {
+        StopCoroutine("SuperEnergyConserver");
+        StartCoroutine("SuperEnergyConserver");
+    }
+
+    IEnumerator SuperEnergyConserver() {
+        for (var t = new Timer(SUPER_ENERGY_DURATION); t; ) {
+            _energy = MAX_ENERGY;
+            yield return null;
+        }
     }
 }

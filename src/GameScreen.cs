@@ -16,7 +16,6 @@ public class GameScreen : InterfaceScreen
 	
 	public override void Activate()
 	{
-        // Subscribed on each Activate with no matching unsubscribe in Deactivate.
         GameEvents.instance.gameEnded.Subscribe(HandleGameEnded);
 		avButtons.EnablePause();
         HandleAnalytics();
@@ -51,6 +50,7 @@ public class GameScreen : InterfaceScreen
 	
 	public override void Deactivate()
 	{
+		GameEvents.instance.gameEnded.Unsubscribe(HandleGameEnded);
 		avButtons.DisablePause();
 	}
 	

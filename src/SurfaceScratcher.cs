@@ -18,7 +18,7 @@ public class SurfaceScratcher : MonoBehaviour
     private void Start()
     {
         if(Application.loadedLevelName == "GameCanyon"
-        || (GameStages.currentStage != null && GameStages.currentStage.Name == "GameCanyon"))
+        || (GameStages.currentStage != null && GameStages.currentStage.SceneName == "GameCanyon"))
         {
             canyon = true;
             rayDown *= 20;
