@@ -12,7 +12,8 @@ public static class Program
 	/// --editor=false, --data=folder (Application.dataPath, default the current folder), --site=folder (the
 	/// server's files, default the data folder), --server=on, --log-requests=false, --page=on, --user=1001 and
 	/// --user-name=Player (whom the page's login dialog signs in; empty cancels), --friends=id,id (whom the
-	/// friend request dialog picks), --cancel-dialogs=false, --realtime=true (frames no faster than real time), --commands=file (default stdin).
+	/// friend request dialog picks), --unlocks=id,id (the user's unlocks on the server), --scores=fbId:name:level:ms,...
+	/// (games other users played, for the leaderboards), --cancel-dialogs=false, --realtime=true (frames no faster than real time), --commands=file (default stdin).
 	/// </summary>
 	public static int Main(string[] args)
 	{
@@ -35,6 +36,7 @@ public static class Program
 		// The game's server and the web page stand-ins.
 		Stubs.Server.GameServer.logRequests = Get(settings, "log-requests", "false") == "true";
 		if (server) Stubs.Server.GameServer.Start(port, site);
+		if (server) Stubs.Server.GameServer.Seed(Get(settings, "user", "1001"), Get(settings, "unlocks", ""), Get(settings, "scores", ""));
 		if (page) Stubs.Page.WebPage.Install(Get(settings, "user", "1001"), Get(settings, "user-name", "Player"),
 			Get(settings, "friends", "").Split(',', StringSplitOptions.RemoveEmptyEntries), Get(settings, "cancel-dialogs", "false") == "true");
 
@@ -57,7 +59,7 @@ public static class Program
 	}
 }
 
-/// <summary>The typed commands: frames, press, hold, release, click, type, draw, log, screen, quit.</summary>
+/// <summary>The typed commands: frames, press, hold, release, click, type, page, draw, log, screen, quit.</summary>
 public class Commands
 {
 	public const float FrameTime = 1f / 60f;
@@ -100,6 +102,7 @@ public class Commands
 				break;
 			case "click": Click(arg); break;
 			case "type": Input.SimulateText(arg); break;
+			case "page": Application.ExternalEval(arg); break;	// the page's own controls, e.g. its login button: login(true)
 			case "draw": foreach (GUIDraw d in GUI.drawn) output.WriteLine(d); break;
 			case "log":
 				lock (EngineLoop.log)

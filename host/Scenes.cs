@@ -25,6 +25,12 @@ public static partial class Scenes
 		Add<ButtonManager>("ButtonManager", true);
 		Add<GameEvents>("GameEvents", true);
 		Add<SessionManager>("SessionManager", false);
+		if (Application.isEditor)
+		{
+			// The developer overlays: session tester (editor only) and the social test's save/load.
+			Add<SessionTester>("SessionTester", false);
+			Add<SocialTest>("SocialTest", false);
+		}
 		Add<JSConsole>("JSConsole", false);
 
 		LevelInitialization init = Add<LevelInitialization>("LevelInitialization", true);

@@ -75,15 +75,37 @@ namespace Stubs.Server
 		{
 			lock (sync)
 			{
-				User user;
-				if (!users.TryGetValue(fbId, out user))
-				{
-					user = new User { id = NextId(), fbId = fbId };
-					users.Add(fbId, user);
-				}
-				user.name = name;
-				signedIn = user;
+				signedIn = Find(fbId);
+				signedIn.name = name;
 			}
+		}
+
+		/// <summary>
+		/// Seeds the data (host settings): unlocks "2,3" of the user fbId, and games played by other users
+		/// "fbId:name:level:time,..." (time in ms) that the score routes rank.
+		/// </summary>
+		public static void Seed(string fbId, string unlocks, string games)
+		{
+			lock (sync)
+			{
+				foreach (string id in unlocks.Split(',', StringSplitOptions.RemoveEmptyEntries))
+					Find(fbId).unlocks.Add(int.Parse(id));
+				foreach (string game in games.Split(',', StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] f = game.Split(':');
+					User user = Find(f[0]);
+					user.name = f[1];
+					Save(user, int.Parse(f[3]), int.Parse(f[2]), null);
+				}
+			}
+		}
+
+		/// <summary>The user with this Facebook id, made on first sight.</summary>
+		static User Find(string fbId)
+		{
+			User user;
+			if (!users.TryGetValue(fbId, out user)) users.Add(fbId, user = new User { id = NextId(), fbId = fbId });
+			return user;
 		}
 
 		public static void SignOut()
