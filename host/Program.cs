@@ -59,7 +59,7 @@ public static class Program
 	}
 }
 
-/// <summary>The typed commands: frames, press, hold, release, click, type, page, draw, log, screen, quit.</summary>
+/// <summary>The typed commands: frames, press, hold, release, click, type, page, draw, log, screen, audio, display, quit.</summary>
 public class Commands
 {
 	public const float FrameTime = 1f / 60f;
@@ -115,6 +115,12 @@ public class Commands
 				ScreenManager manager = Hierarchy.GetComponentWithTag<ScreenManager>();
 				output.WriteLine(manager != null && manager.currentScreen != null ? manager.currentScreen.GetType().Name : "none");
 				break;
+			case "audio":	// the listener's volume and each channel's
+				output.Write("listener " + AudioListener.volume);
+				foreach (Channel.Identifier c in Enum.GetValues(typeof(Channel.Identifier))) output.Write(", " + c + " " + Channel.GetChannel(c).GetVolume());
+				output.WriteLine();
+				break;
+			case "display": output.WriteLine(Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " windowed")); break;
 			case "quit": return false;
 			default: output.WriteLine("unknown command: " + line); break;
 		}
