@@ -34,10 +34,10 @@ public static partial class Scenes
 		Add<JSConsole>("JSConsole", false);
 
 		LevelInitialization init = Add<LevelInitialization>("LevelInitialization", true);
-		init.initializers = new List<Initializer> {
-			init.gameObject.AddComponent<Localization>(),
-			init.gameObject.AddComponent<ExternalImages>(),
-		};
+		Localization localization = init.gameObject.AddComponent<Localization>();
+		ExternalImages images = init.gameObject.AddComponent<ExternalImages>();
+		images.imagesToLoad.Add(new ExternalImages.Image { identifier = "game_logo", fileName = "game_logo.png" });	// the site's external/img/<language>.game_logo.png
+		init.initializers = new List<Initializer> { localization, images };
 
 		Notification notification = Blank(Add<Notification>("Notification", true));
 		notification.beepAudio = Audio("beep", Channel.Identifier.INTERFACE);
