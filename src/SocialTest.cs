@@ -120,8 +120,8 @@ public class SocialTest : MonoBehaviour
         yield return currentRequest;
 
         object response = Web.ParseRequest(currentRequest);
-        // Cast assumes the parsed response is a string; any other type throws.
-        feedback = ((string)response == "RESPONSE_FAIL") ? "Save failed" : "Save successfull";
+        // Only the fail string is a failure; a parsed table (the stored game) is a success.
+        feedback = (response as string == "RESPONSE_FAIL") ? "Save failed" : "Save successfull";
         // Cleared last so the buttons re-enable only after parsing.
         currentRequest = null;
     }
@@ -136,7 +136,7 @@ public class SocialTest : MonoBehaviour
         yield return currentRequest;
 
         object response = Web.ParseRequest(currentRequest);
-        feedback = ((string)response == "RESPONSE_FAIL") ? "Loading failed" : string.Format("Loaded: \"{0}\"", JSON.JsonEncode(response));
+        feedback = (response as string == "RESPONSE_FAIL") ? "Loading failed" : string.Format("Loaded: \"{0}\"", JSON.JsonEncode(response));
         currentRequest = null;
     }
 }
