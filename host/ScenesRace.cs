@@ -1,6 +1,7 @@
 // The race levels as the engine loads them, additively over the menu: the level phases, the road (segment
 // areas whose segment prefabs hold baked curves and pickup spawn points), the player prefab with what its
-// scripts look up, the camera system, the finish and the HUD. Art is blank, as in Scenes.cs.
+// scripts look up, the camera system, the finish and the HUD; bosses, powers and the city intro come from
+// ScenesBoss.cs. Art is blank, as in Scenes.cs.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -10,7 +11,7 @@ public static partial class Scenes
 	// The level's pickup prefabs, made before its segments, which spawn them.
 	static GameObject energyPickup, shieldPickup, superPickup;
 
-	/// <summary>The city: downtown avenues, over a bridge to the harbour front and back.</summary>
+	/// <summary>The city: downtown avenues, over a bridge to the harbour front (the chopper's) and back; it opens with the intro.</summary>
 	public static void LevelCity()
 	{
 		Pickups();
@@ -21,15 +22,17 @@ public static partial class Scenes
 				Bend("Corner", 350, 30, 0, shieldPickup),
 				Bend("CornerLeft", 350, -30, 0, energyPickup),
 				Bend("Overpass", 400, 0, 25, null),
+				Bend("Underpass", 400, 0, -25, null),
 				Straight("FinishAvenue", Segment.Type.End, 500, 0, null)),
-			Area("Harbour", 3, 6, new[] { "Downtown" }, null,
+			Boss(Area("Harbour", 3, 6, new[] { "Downtown" }, null,
 				Straight("Pier", Segment.Type.Road, 450, 0, energyPickup),
 				Bend("Quay", 400, 20, 0, superPickup),
 				Bend("QuayLeft", 400, -20, 0, shieldPickup),
-				Straight("FinishPier", Segment.Type.End, 500, 0, null)));
+				Straight("FinishPier", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.ChopperForwards));
+		CityIntro();
 	}
 
-	/// <summary>The canyon: a river bed between walls and a high plateau.</summary>
+	/// <summary>The canyon: a river bed between walls and a high plateau (a dropship's).</summary>
 	public static void LevelCanyon()
 	{
 		Pickups();
@@ -40,13 +43,13 @@ public static partial class Scenes
 				Bend("MeanderLeft", 400, -35, 0, shieldPickup),
 				Straight("Gorge", Segment.Type.Road, 350, 0, energyPickup),
 				Straight("FinishGorge", Segment.Type.End, 500, 0, null)),
-			Area("Plateau", 3, 6, new[] { "RiverBed" }, Bend("Descent", 500, 0, -60, null),
+			Boss(Area("Plateau", 3, 6, new[] { "RiverBed" }, Bend("Descent", 500, 0, -60, null),
 				Straight("Mesa", Segment.Type.Road, 500, 0, superPickup),
 				Bend("Ridge", 450, 25, 10, energyPickup),
-				Straight("FinishMesa", Segment.Type.End, 500, 0, null)));
+				Straight("FinishMesa", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.DropshipB));
 	}
 
-	/// <summary>Space: an orbit lane and an asteroid field.</summary>
+	/// <summary>Space: an orbit lane and an asteroid field (a dropship's).</summary>
 	public static void LevelSpace()
 	{
 		Pickups();
@@ -57,11 +60,11 @@ public static partial class Scenes
 				Bend("Dive", 450, 0, -30, shieldPickup),
 				Bend("Rise", 450, 0, 30, energyPickup),
 				Straight("FinishLane", Segment.Type.End, 500, 0, null)),
-			Area("Asteroids", 3, 6, new[] { "Orbit" }, null,
+			Boss(Area("Asteroids", 3, 6, new[] { "Orbit" }, null,
 				Bend("Slalom", 400, -30, 0, energyPickup),
 				Bend("SlalomRight", 400, 30, 0, superPickup),
 				Straight("Gap", Segment.Type.Road, 350, 0, shieldPickup),
-				Straight("FinishGap", Segment.Type.End, 500, 0, null)));
+				Straight("FinishGap", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.DropshipA));
 	}
 
 	/// <summary>The debug stage ("Game"): one area of straights and bends.</summary>
@@ -139,6 +142,8 @@ public static partial class Scenes
 		progress.progressRaceMat = new Material(Shader.Find("progressRaceMat"));
 		SpecialPowersGUI specials = Blank(hud.AddComponent<SpecialPowersGUI>());
 		specials.spawner = spawner;
+
+		Powers(cameras, spawner.prefab, areas);
 	}
 
 	static T Phase<T>(string name) where T : LevelPhase
