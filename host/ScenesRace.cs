@@ -144,6 +144,8 @@ public static partial class Scenes
 		specials.spawner = spawner;
 
 		Powers(cameras, spawner.prefab, areas);
+		// Powers puts props on the segment prefabs: they are part of the prefabs too.
+		foreach (SegmentArea area in areas) foreach (GameObject prefab in area.prefabs) EngineLoop.Prefab(prefab);
 	}
 
 	static T Phase<T>(string name) where T : LevelPhase
@@ -383,5 +385,31 @@ public static partial class Scenes
 			player.distanceFlown, player.forward_speed, p.x, p.y, p.z, player.xInput, player.yInput,
 			player.energyControl.energyPercentage * 100f, shown, player.boosting, player.shieldControl.shieldActive,
 			TravelData.TRAVEL_TIME, race.progress, Time.timeScale, SegmentPool.mySpecialRandomSeed, string.Join(" ", chain)));
+	}
+
+	/// <summary>
+	/// The first segments a copy of the level's pool hands out for seed, chained as RoadManager chains them
+	/// (Start, then each segment's connected types); the race's own pool and random stay as they were.
+	/// </summary>
+	public static void RoadForSeed(TextWriter output, int seed, int count)
+	{
+		SegmentPool pool = Hierarchy.GetComponentWithTag<SegmentPool>("SegmentPool");
+		if (pool == null) { output.WriteLine("no level"); return; }
+		System.Random random = SegmentPool.mySpecialRandom;
+		int randomSeed = SegmentPool.mySpecialRandomSeed;
+		SegmentPool copy = ((GameObject)Object.Instantiate(pool.gameObject)).GetComponent<SegmentPool>();
+		copy.Initialize(seed);
+		List<string> names = new List<string>();
+		for (Segment s = copy.GetSegment(Segment.Type.Start); s != null; )
+		{
+			names.Add(s.name.Replace("(Clone)", ""));
+			Segment.Type[] next = s.connectedTypes;
+			Object.DestroyImmediate(s.gameObject);
+			s = names.Count < count ? copy.GetSegment(next) : null;
+		}
+		Object.DestroyImmediate(copy.gameObject);
+		SegmentPool.mySpecialRandom = random;
+		SegmentPool.mySpecialRandomSeed = randomSeed;
+		output.WriteLine("seed " + seed + ": " + string.Join(" ", names));
 	}
 }
