@@ -41,6 +41,10 @@ public static class Program
 			Get(settings, "friends", "").Split(',', StringSplitOptions.RemoveEmptyEntries), Get(settings, "cancel-dialogs", "false") == "true");
 
 		Scenes.Register();
+		EngineLoop.RegisterLevel("GameCity", Scenes.LevelCity);
+		EngineLoop.RegisterLevel("GameCanyon", Scenes.LevelCanyon);
+		EngineLoop.RegisterLevel("GameSpace", Scenes.LevelSpace);
+		EngineLoop.RegisterLevel("Game", Scenes.LevelDebug);
 		Application.LoadLevel("Menu");
 
 		TextReader input = settings.ContainsKey("commands") ? new StreamReader(settings["commands"]) : Console.In;
@@ -121,6 +125,8 @@ public class Commands
 				output.WriteLine();
 				break;
 			case "display": output.WriteLine(Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " windowed")); break;
+			case "state": Scenes.RaceState(output); break;	// the race: player distance, speed, energy, shield, clock, road
+			case "road": Scenes.RoadForSeed(output, int.Parse(arg), 12); break;	// the road a seed builds
 			case "quit": return false;
 			default: output.WriteLine("unknown command: " + line); break;
 		}
