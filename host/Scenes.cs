@@ -102,7 +102,12 @@ public static partial class Scenes
 		result.mainMenuScreen = mainMenu;
 		result.globalLeaderBoardScreen = globalBoard;
 		result.challengeLeaderBoardScreen = challengeBoard;
-		result.awards = new List<Award>();
+		// The race is 25000 m: about 143 s at cruising speed, 83 s boosting all the way.
+		result.awards = new List<Award> {
+			new Award { maxTime = 110f, localizationKey = "award_gold" },
+			new Award { maxTime = 130f, localizationKey = "award_silver" },
+			new Award { maxTime = 150f, localizationKey = "award_bronze" },
+		};
 	}
 
 	// ---- the scene's parts

@@ -102,7 +102,9 @@ public class ChallengeScreen : InterfaceScreen
         }
         else
         {
+            // Handed back: there is no challenge list to manage while logged out.
             HandleOnLogout();
+            return;
         }
         
         // Handlers are added on every Activate and removed in Deactivate; skipping Deactivate
@@ -208,6 +210,8 @@ public class ChallengeScreen : InterfaceScreen
 
 
 		GUI.enabled = true;
+		// Logged out, the list is gone while the screen fades back.
+		if(SessionManager.challenges == null) return;
 		
 		for(int i = 0; i < challengesPerTab; i++)
 		{

@@ -23,10 +23,7 @@ public class RaceResult : MonoBehaviour {
 		if (!_player) _player = playerSpawner.instance;
 	}
 	
-	/// <summary>
-	/// The name differs in case from Unity's OnGUI, so Unity never calls this method by itself.
-	/// </summary>
-	void OnGui() {
+	void OnGUI() {
 		if (!_player) return;
 
 		if (_player.raceDone) {

@@ -188,8 +188,8 @@ public class ResultScreen : InterfaceScreen {
 		string award2 = string.Empty;
 
 		if (SessionManager.currentChallenge == null) {
-			// Awards are judged on TRAVEL_TIME, while the shown time uses LAST_TRAVEL_TIME_IN_MS.
-			Award highestAward = Award.HightestAward(awards, TravelData.TRAVEL_TIME);
+			// Awards are judged on the shown race time, in seconds (TRAVEL_TIME is 0 once stopped).
+			Award highestAward = Award.HightestAward(awards, TravelData.LAST_TRAVEL_TIME_IN_MS / 1000f);
 			if (highestAward == null) {
 				award1 =  Localization.Translate("no_award").ToUpper();
 			} else {
