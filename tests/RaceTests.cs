@@ -1,0 +1,262 @@
+// The race: the road's curves and their cache, RoadManager's append/delete rule, the finish event and the
+// pause screen, through the real classes, the host's level scenes and the engine stand-in's frame loop.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class RaceTests : IDisposable
+{
+	const float Dt = 1f / 60f;
+
+	public RaceTests() { EngineLoop.Reset(); }
+	public void Dispose() { EngineLoop.Reset(); }
+
+	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
+
+	/// <summary>Runs frames until done (at most 20 s of real time, for the menu's downloads).</summary>
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.Now.AddSeconds(20);
+		while (!done() && DateTime.Now < end)
+		{
+			EngineLoop.Frame(Dt);
+			Thread.Sleep(1);
+		}
+		Assert.True(done());
+	}
+
+	static void AssertNear(Vector3 expected, Vector3 actual, float tolerance)
+	{
+		Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + ", got " + actual);
+	}
+
+	/// <summary>The point d units along the Bezier, measured with fine chords.</summary>
+	static Vector3 PointAtDistance(Bezier b, float d)
+	{
+		Vector3 prev = b.Evaluate(0);
+		for (int i = 1; i <= 10000; i++)
+		{
+			Vector3 p = b.Evaluate(i / 10000f);
+			d -= (p - prev).magnitude;
+			if (d <= 0) return p;
+			prev = p;
+		}
+		return prev;
+	}
+
+	[Fact]
+	public void CompoundedCurveMapsFractionsOfItsLengthToArcLengthAndFindsTheClosestPoint()
+	{
+		Bezier bend = new Bezier(new Vector3(0, 0, 10), new Vector3(0, 0, 20), new Vector3(10, 0, 30), new Vector3(20, 0, 30));
+		CompoundedCurve curve = new CompoundedCurve(new Curve[] { new Line(Vector3.zero, new Vector3(0, 0, 10)), bend });
+		Assert.Equal(10f + bend.length, curve.length, 3);
+
+		// A fraction of the length, reparameterized, lands that far along the path: on the line, then on the bend.
+		AssertNear(new Vector3(0, 0, 0.2f * curve.length), curve.Evaluate(curve.Reparameterize(0.2f, 100)), 0.01f);
+		foreach (float f in new[] { 0.4f, 0.6f, 0.9f })
+			AssertNear(PointAtDistance(bend, f * curve.length - 10f), curve.Evaluate(curve.Reparameterize(f, 100)), 0.1f);
+
+		// A point beside the path finds its foot on the path, and the time given evaluates to that foot.
+		Vector3 foot = PointAtDistance(bend, 12f);
+		float time;
+		bend.ClosestPointOnCurve(foot, 200, out time);
+		Vector3 side = Vector3.Cross(Vector3.up, bend.Derivative(time)).normalized;
+		Vector3 closest = curve.ClosestPointOnCurve(foot + side * 2f, 50, out time);
+		AssertNear(foot, closest, 0.05f);
+		AssertNear(closest, curve.Evaluate(time), 0.001f);
+		closest = curve.ClosestPointOnCurve(new Vector3(3, 0, 4), 50, out time);
+		AssertNear(new Vector3(0, 0, 4), closest, 0.001f);
+		Assert.Equal(4f / curve.length, time, 4);
+	}
+
+	[Fact]
+	public void CurveObjectBakesToItsCacheAndTheCacheGivesTheSameCurveBack()
+	{
+		CurveObject authoring = null;
+		EngineLoop.BuildScene(() => {
+			authoring = new GameObject("Segment").AddComponent<CurveObject>();
+			authoring.points = new List<CurveControlPoint> {
+				new CurveControlPoint(Vector3.zero, Vector3.forward) { ctrlIn = 10, ctrlOut = 10 },
+				new CurveControlPoint(new Vector3(0, 0, 30), Vector3.forward) { ctrlIn = 10, ctrlOut = 10 },
+				new CurveControlPoint(new Vector3(20, 0, 50), Vector3.right) { ctrlIn = 10, ctrlOut = 10 },
+			};
+		});
+		// Without a cache the curve comes from the points: the straight piece becomes a Line.
+		CompoundedCurve authored = (CompoundedCurve)authoring.curve;
+		Assert.Equal(new[] { typeof(Line), typeof(Bezier) }, authored.GetCurves().Select(c => c.GetType()));
+
+		CurveCache cache = authoring.gameObject.AddComponent<CurveCache>();
+		cache.CacheCurve(authored);
+		cache.CacheCurve(authored);	// baking again replaces the stored pieces
+		Assert.Equal(2, cache.transform.FindChild("Cache").GetComponents<CurveCache.CurvePiece>().Length);
+		authoring.cache = cache;
+		authoring.MarkDirty();
+
+		// The game reads the cache, also in a copy of the object (a segment made from its prefab).
+		CurveObject copy = ((GameObject)UnityEngine.Object.Instantiate(authoring.gameObject)).GetComponent<CurveObject>();
+		Assert.NotSame(cache, copy.cache);
+		foreach (CurveObject reader in new[] { authoring, copy })
+		{
+			CompoundedCurve baked = (CompoundedCurve)reader.curve;
+			Assert.NotSame(authored, baked);
+			Assert.Equal(new[] { typeof(Line), typeof(Bezier) }, baked.GetCurves().Select(c => c.GetType()));
+			Assert.Equal(authored.length, baked.length, 4);
+			for (float f = 0; f <= 1f; f += 0.125f)
+			{
+				AssertNear(authored.Evaluate(f), baked.Evaluate(f), 1e-4f);
+				AssertNear(authored.Derivative(f), baked.Derivative(f), 1e-4f);
+				Assert.Equal(authored.Reparameterize(f, 20), baked.Reparameterize(f, 20), 5);
+			}
+		}
+	}
+
+	// ---- the level (the host's debug stage: one area of straights and a bend, then Finish segments)
+
+	static RoadTraveller StartLevel()
+	{
+		EngineLoop.BuildScene(Scenes.LevelDebug);
+		RunUntil(() => PlayerSpawner.Instance.instance != null);
+		return PlayerSpawner.Instance.instance;
+	}
+
+	static List<Segment> Chain(RoadManager road)
+	{
+		List<Segment> chain = new List<Segment>();
+		for (Segment s = road.firstSeg; s != null; s = s.connectedSegment) chain.Add(s);
+		return chain;
+	}
+
+	static void SetDistance(RoadTraveller player, float distance)
+	{
+		typeof(RoadTraveller).GetField("_distanceFlown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(player, distance);
+	}
+
+	[Fact]
+	public void RoadAppendsAheadAndDeletesBehindThreeSecondsAfterEachSegmentChange()
+	{
+		RoadTraveller player = StartLevel();
+		RoadManager road = Hierarchy.GetComponentWithTag<RoadManager>();
+		List<Segment> start = Chain(road);
+		Assert.Equal(1 + RoadManager.SEG_COUNT, start.Count);
+		Assert.Equal(Segment.Type.Start, start[0].type);
+
+		float changedAt = -1;
+		player.onSegmentChanged += (from, to) => { if (changedAt < 0) changedAt = Time.time; };
+		RunUntil(() => road.firstSeg != start[0]);
+
+		// Three seconds after the first change the first segment went and one more came at the end.
+		Assert.Equal(3f, Time.time - changedAt, 1);
+		Frames(1);
+		Assert.True(start[0] == null);
+		List<Segment> now = Chain(road);
+		Assert.Same(start[1], now[0]);
+		Assert.Equal(start.Count, now.Count);
+		for (int i = 1; i < now.Count; i++)
+		{
+			AssertNear(now[i - 1].endPoint, now[i].beginPoint, 0.01f);
+			AssertNear(now[i - 1].endDirection, now[i].beginDirection, 0.001f);
+		}
+
+		// Past 80% of the race only End segments are appended.
+		SetDistance(player, 0.81f * RaceController.RACE_DISTANCE);
+		road.AddSegmentsToEnd();
+		Assert.Equal(Segment.Type.End, Chain(road).Last().type);
+	}
+
+	[Fact]
+	public void TheFinishEventFiresOnceAndTheGameEndsThreeSecondsLater()
+	{
+		TravelData.LAST_TRAVEL_TIME_IN_MS = 0;
+		RoadTraveller player = StartLevel();
+		int finished = 0, ended = 0;
+		GameEvents.instance.playerFinished.Subscribe(() => finished++);
+		GameEvents.instance.gameEnded.Subscribe(() => ended++);
+		Frames(60);
+		Assert.Equal(0, finished);
+
+		SetDistance(player, RaceController.RACE_DISTANCE - 10f);
+		Frames(60);
+		Assert.Equal(1, finished);
+		Assert.True(player.raceDone);
+		Assert.True(TravelData.LAST_TRAVEL_TIME_IN_MS > 500);
+		Frames(240);
+		Assert.Equal(1, finished);
+		Assert.Equal(1, ended);
+	}
+
+	// ---- pause, through the host's menu (the shipped site read from disk) and city level
+
+	static string Site()
+	{
+		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "site"))) dir = dir.Parent;
+		return Path.Combine(dir.FullName, "src", "site");
+	}
+
+	static void Click(string id)
+	{
+		Input.SimulateClick(Master2D.Rectangle(id).center);
+		Frames(2);
+	}
+
+	static void Press(KeyCode key)
+	{
+		Input.SimulateKeyDown(key);
+		Frames(1);
+		Input.SimulateKeyUp(key);
+		Frames(1);
+	}
+
+	[Fact]
+	public void PauseStopsTimeAndThePlayerAndContinueResumes()
+	{
+		EngineLoop.RegisterLevel("Menu", Scenes.Menu);
+		EngineLoop.RegisterLevel("GameCity", Scenes.LevelCity);
+		Application.isEditor = false;
+		Application.absoluteURL = new Uri(Path.Combine(Site(), "index.html")).AbsoluteUri + "?language=en-us";
+		EngineLoop.BuildScene(Scenes.Menu);
+		ScreenManager manager = Hierarchy.GetComponentWithTag<ScreenManager>();
+		RunUntil(() => manager.currentScreen != null);
+		if (manager.currentScreen is Intro)
+		{
+			Frames(80);
+			Click("intro-big-button-001");
+		}
+		RunUntil(() => manager.currentScreen is MainMenu);
+		Frames(30);
+		Click("menu-load-level-button");
+		RunUntil(() => manager.currentScreen is LoadingScreen);
+		Frames(60);
+		Click("loading-ready-to-play-button");
+		RunUntil(() => manager.currentScreen is GameScreen);
+		Press(KeyCode.Space);	// skips the city intro
+		RunUntil(() => PlayerSpawner.Instance != null && PlayerSpawner.Instance.instance != null && PlayerSpawner.Instance.instance.distanceFlown > 100f);
+		RoadTraveller player = PlayerSpawner.Instance.instance;
+
+		Press(KeyCode.P);
+		Assert.IsType<PauseScreen>(manager.currentScreen);
+		Assert.True(Game.Paused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(player.GetComponent<PlayerInput>().enabled);
+		float distance = player.distanceFlown, clock = TravelData.TRAVEL_TIME;
+		Frames(60);
+		Assert.Equal(distance, player.distanceFlown);
+		Assert.Equal(clock, TravelData.TRAVEL_TIME);
+		Assert.Contains(GUI.drawn, d => d.text == "CONTINUE PLAYING");
+
+		Click("pause-continue");
+		Frames(5);
+		Assert.IsType<GameScreen>(manager.currentScreen);
+		Assert.False(Game.Paused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(player.GetComponent<PlayerInput>().enabled);
+		Frames(30);
+		Assert.True(player.distanceFlown > distance);
+	}
+}
