@@ -107,7 +107,7 @@ public static partial class Scenes
 		road.playerSpawner = spawner;
 
 		CameraControl cameras = CameraSystem(spawner);
-		spawner.prefab = Player(cameras);
+		spawner.prefab = Player();
 
 		FinishFlag finish = new GameObject("FinishFlag").AddComponent<FinishFlag>();
 		finish.controller = race;
@@ -186,7 +186,7 @@ public static partial class Scenes
 	// ---- the player
 
 	/// <summary>The player prefab: traveller, input, energy, shield, collider, effects, sounds, finish camera, travel recording.</summary>
-	static GameObject Player(CameraControl cameras)
+	static GameObject Player()
 	{
 		GameObject go = new GameObject("Player");
 		go.tag = "Player";
