@@ -63,7 +63,7 @@ public static class Program
 	}
 }
 
-/// <summary>The typed commands: frames, press, hold, release, click, type, page, draw, log, screen, audio, display, quit.</summary>
+/// <summary>The typed commands: frames, press, hold, release, click, type, page, user, draw, log, screen, audio, display, quit.</summary>
 public class Commands
 {
 	public const float FrameTime = 1f / 60f;
@@ -107,6 +107,10 @@ public class Commands
 			case "click": Click(arg); break;
 			case "type": Input.SimulateText(arg); break;
 			case "page": Application.ExternalEval(arg); break;	// the page's own controls, e.g. its login button: login(true)
+			case "user":	// whom the page's login dialog signs in from now on: user ID NAME
+				Stubs.Page.WebPage.loginUserId = arg.Split(' ')[0];
+				Stubs.Page.WebPage.loginUserName = arg.Substring(Stubs.Page.WebPage.loginUserId.Length).Trim();
+				break;
 			case "draw": foreach (GUIDraw d in GUI.drawn) output.WriteLine(d); break;
 			case "log":
 				lock (EngineLoop.log)

@@ -102,11 +102,11 @@ public static partial class Scenes
 		result.mainMenuScreen = mainMenu;
 		result.globalLeaderBoardScreen = globalBoard;
 		result.challengeLeaderBoardScreen = challengeBoard;
-		// The race is 25000 m: about 143 s at cruising speed, 83 s boosting all the way.
+		// The race is 25000 m: 143 s at cruising speed (the bosses' hits add some), 83 s boosting all the way.
 		result.awards = new List<Award> {
-			new Award { maxTime = 110f, localizationKey = "award_gold" },
-			new Award { maxTime = 130f, localizationKey = "award_silver" },
-			new Award { maxTime = 150f, localizationKey = "award_bronze" },
+			new Award { maxTime = 130f, localizationKey = "award_gold" },
+			new Award { maxTime = 150f, localizationKey = "award_silver" },
+			new Award { maxTime = 170f, localizationKey = "award_bronze" },
 		};
 	}
 

@@ -139,9 +139,9 @@ public class ChallengeTests
 		Assert.Contains(GUI.drawn, d => d.text == "01:40:00");
 		Assert.Contains(GUI.drawn, d => d.text == "GOLD AWARD");
 
-		TravelData.LAST_TRAVEL_TIME_IN_MS = 140000;
+		TravelData.LAST_TRAVEL_TIME_IN_MS = 160000;
 		Frames(1);
-		Assert.Contains(GUI.drawn, d => d.text == "02:20:00");
+		Assert.Contains(GUI.drawn, d => d.text == "02:40:00");
 		Assert.Contains(GUI.drawn, d => d.text == "BRONZE AWARD");
 	}
 
