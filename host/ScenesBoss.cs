@@ -183,6 +183,7 @@ public static partial class Scenes
 		SpawnOnStart cache = Child(segment.transform, "HiddenPickup").AddComponent<SpawnOnStart>();
 		cache.transform.localPosition = curve.Evaluate(0.25f);
 		cache.prefabToSpawn = hidden;
+		EngineLoop.Prefab(segment);
 	}
 
 	static T ImageEffect<T>(GameObject camera) where T : ImageEffectBase
@@ -206,9 +207,17 @@ public static partial class Scenes
 		intro.unlocks = new List<LevelPhase>();
 		intro.deactivates = new List<LevelPhase>();
 		intro.unlockOnFailure = new List<LevelPhase>();
-		WaitForLevelInit wait = (WaitForLevelInit)Object.FindObjectOfType(typeof(WaitForLevelInit));
-		intro.unlocks.AddRange(wait.unlocks);
+		// The level-init phase is made again after the intro's, so the intro has started (LevelPhase waits a
+		// frame in Start) before that phase can unlock it: a phase unlocked sooner is activated twice.
+		WaitForLevelInit old = (WaitForLevelInit)Object.FindObjectOfType(typeof(WaitForLevelInit));
+		WaitForLevelInit wait = old.gameObject.AddComponent<WaitForLevelInit>();
+		wait.levelInit = old.levelInit;
+		wait._running = true;
 		wait.unlocks = new List<LevelPhase> { intro };
+		wait.deactivates = new List<LevelPhase>();
+		wait.unlockOnFailure = new List<LevelPhase>();
+		intro.unlocks.AddRange(old.unlocks);
+		Object.DestroyImmediate(old);
 		intro.cutsceneObject = set;
 
 		Transform hero = Place(t, "Hero", new Vector3(0f, 0f, 20f));
@@ -231,6 +240,7 @@ public static partial class Scenes
 		nudger.velocityPerc = 0.1f;
 		nudger.particleCount = 20;
 		nudger.particleSys = intro.dustFX[0];
+		intro.nudger = nudger;
 
 		// Three shots: a pan down the street onto the hero, a wobbling close-up, the take-off seen from below.
 		Cutscene cut = set.AddComponent<Cutscene>();
@@ -287,9 +297,9 @@ public class HostLog : MonoBehaviour
 	readonly Dictionary<Object, bool> running = new Dictionary<Object, bool>();
 	string music = "";
 	float nextMusic;
-	int hits;
+	bool slow, heat, xrayLook, blink;
 
-	static void Log(string line) { Debug.Log("[host] " + line); }
+	public static void Log(string line) { Debug.Log(string.Format("[host] {0:0.00}s {1}", Time.time, line)); }
 
 	static RoadTraveller player { get { return PlayerSpawner.Instance != null ? PlayerSpawner.Instance.instance : null; } }
 
@@ -344,7 +354,8 @@ public class HostLog : MonoBehaviour
 			{
 				CameraScript shot = cut.shots[i].cameraScript;
 				bool was;
-				if (running.TryGetValue(shot, out was) && was != shot.playing) Log("intro shot " + (i + 1) + " " + shot.name + (shot.playing ? " starts" : " ends"));
+				running.TryGetValue(shot, out was);
+				if (was != shot.playing) Log("intro shot " + (i + 1) + " " + shot.name + (shot.playing ? " starts" : " ends") + ", camera at " + Pos(Camera.main.transform.position));
 				running[shot] = shot.playing;
 			}
 		foreach (Object o in Object.FindObjectsOfType(typeof(Projectile)))
@@ -354,6 +365,19 @@ public class HostLog : MonoBehaviour
 		foreach (Object o in Object.FindObjectsOfType(typeof(Destruction)))
 			if (seen.Add(o)) Log("target replaced by " + o.name + " at " + Pos(((Component)o).transform.position));
 		if (player != null && seen.Add(player)) player.gameObject.AddComponent<HostHitLog>();
+		foreach (Object o in Object.FindObjectsOfType(typeof(EnableTriggerOnXRay)))
+			if (((Component)o).collider.enabled && seen.Add(o)) Log("x-ray revealed a hidden pickup" + Distance(((Component)o).transform));
+		if (player != null && heat != player.heatVision.isActive) Log("heat vision " + (player.heatVision.isActive ? "on" : "off") + ", specials left " + player.specialsLeft);
+		heat = player != null && player.heatVision.isActive;
+		if (player != null && player.xray != null && xrayLook != player.xray.xrayScripts[0].enabled)
+			Log(string.Format("x-ray look {0}: {1} {2}, {3} {4}, low-pass {5}", player.xray.xrayScripts[0].enabled ? "on" : "off",
+				player.xray.xrayScripts[0].GetType().Name, player.xray.xrayScripts[0].enabled ? "on" : "off",
+				player.xray.normalScripts[0].GetType().Name, player.xray.normalScripts[0].enabled ? "on" : "off", player.xray.lowPass.enabled ? "on" : "off"));
+		xrayLook = player != null && player.xray != null && player.xray.xrayScripts[0].enabled;
+		if (!blink && GUI.drawn.Exists(d => d.image == "specialIconOverlay" && d.color.a > 0.05f)) Log("special icons blink: no specials while a boss is present, specials left " + player.specialsLeft);
+		blink = GUI.drawn.Exists(d => d.image == "specialIconOverlay" && d.color.a > 0.05f);
+		if (slow != Time.timeScale < 0.5f) Log((Time.timeScale < 0.5f ? "slow motion, time scale " + Time.timeScale : "time scale back to " + Time.timeScale) + ", camera at " + Pos(Camera.main.transform.position));
+		slow = Time.timeScale < 0.5f;
 
 		if (Time.realtimeSinceStartup < nextMusic) return;
 		nextMusic = Time.realtimeSinceStartup + 0.25f;
@@ -381,7 +405,7 @@ public class HostHitLog : MonoBehaviour
 	void OnTriggerEnter(Collider c)
 	{
 		if (c.tag != "Missile") return;
-		Debug.Log(string.Format("[host] {0} hit the player: speed {1:0.0}, energy {2:0}", c.name, traveller.forward_speed, traveller.energyControl.energyPercentage * 100f));
+		HostLog.Log(string.Format("{0} hit the player: speed {1:0.0}, energy {2:0}{3}", c.name, traveller.forward_speed, traveller.energyControl.energyPercentage * 100f, traveller.shieldControl.shieldActive ? ", shield on" : ""));
 		StopCoroutine("After");
 		StartCoroutine("After");
 	}
@@ -389,6 +413,6 @@ public class HostHitLog : MonoBehaviour
 	System.Collections.IEnumerator After()
 	{
 		yield return new WaitForSeconds(0.3f);
-		Debug.Log(string.Format("[host] player speed 0.3 s after the hit {0:0.0}", traveller.forward_speed));
+		HostLog.Log(string.Format("player speed 0.3 s after the hit {0:0.0}", traveller.forward_speed));
 	}
 }
