@@ -142,6 +142,7 @@ public static partial class Scenes
 		progress.progressRaceMat = new Material(Shader.Find("progressRaceMat"));
 		SpecialPowersGUI specials = Blank(hud.AddComponent<SpecialPowersGUI>());
 		specials.spawner = spawner;
+		Ghost(spawner, hud);
 
 		Powers(cameras, spawner.prefab, areas);
 		// Powers puts props on the segment prefabs: they are part of the prefabs too.
