@@ -296,33 +296,30 @@ public class HostLog : MonoBehaviour
 	readonly HashSet<Object> seen = new HashSet<Object>();
 	readonly Dictionary<Object, bool> running = new Dictionary<Object, bool>();
 	string music = "";
-	float nextMusic;
+	float nextMusic, finishShot;
 	bool slow, heat, xrayLook, blink;
 
 	public static void Log(string line) { Debug.Log(string.Format("[host] {0:0.00}s {1}", Time.time, line)); }
 
 	static RoadTraveller player { get { return PlayerSpawner.Instance != null ? PlayerSpawner.Instance.instance : null; } }
 
+	// The level's GameEvents (the menu's) goes with it when the menu is loaded again, so nothing unsubscribes.
 	void Start()
 	{
 		GameEvents.instance.bossArrived.Subscribe(OnBossArrived);
 		GameEvents.instance.bossLeft.Subscribe(OnBossLeft);
 		GameEvents.instance.XRayActivated.Subscribe(OnXRayOn);
 		GameEvents.instance.XRayDeactivated.Subscribe(OnXRayOff);
-	}
-
-	void OnDestroy()
-	{
-		GameEvents.instance.bossArrived.Unsubscribe(OnBossArrived);
-		GameEvents.instance.bossLeft.Unsubscribe(OnBossLeft);
-		GameEvents.instance.XRayActivated.Unsubscribe(OnXRayOn);
-		GameEvents.instance.XRayDeactivated.Unsubscribe(OnXRayOff);
+		GameEvents.instance.playerFinished.Subscribe(OnFinished);
+		GameEvents.instance.gameEnded.Subscribe(OnEnded);
 	}
 
 	void OnBossArrived() { Log("boss arrived: " + Boss() + Speed()); }
 	void OnBossLeft() { Log("boss left" + Speed()); }
 	void OnXRayOn() { Log("x-ray on, specials left " + player.specialsLeft); }
 	void OnXRayOff() { Log("x-ray off"); }
+	void OnFinished() { Log("player finished" + Speed()); }
+	void OnEnded() { Log("game ended"); }
 
 	static string Speed()
 	{
@@ -365,6 +362,15 @@ public class HostLog : MonoBehaviour
 		foreach (Object o in Object.FindObjectsOfType(typeof(Destruction)))
 			if (seen.Add(o)) Log("target replaced by " + o.name + " at " + Pos(((Component)o).transform.position));
 		if (player != null && seen.Add(player)) player.gameObject.AddComponent<HostHitLog>();
+		foreach (Object o in Object.FindObjectsOfType(typeof(CameraFlyBehindPlayerAfterTheLatterHasFinished)))
+			if (((CameraScript)o).playing && seen.Add(o)) Log("finish: the camera flies behind the player, camera at " + Pos(Camera.main.transform.position));
+		EndGameCameraShot end = Object.FindObjectOfType(typeof(EndGameCameraShot)) as EndGameCameraShot;
+		if (end != null && seen.Add(end)) finishShot = Time.realtimeSinceStartup + 0.5f;
+		if (finishShot > 0f && Time.realtimeSinceStartup > finishShot)
+		{
+			Log("finish camera scene " + end.name + ", camera at " + Pos(Camera.main.transform.position) + ", road pieces left " + Hierarchy.GetComponentWithTag<RoadManager>().transform.childCount);
+			finishShot = 0f;
+		}
 		foreach (Object o in Object.FindObjectsOfType(typeof(EnableTriggerOnXRay)))
 			if (((Component)o).collider.enabled && seen.Add(o)) Log("x-ray revealed a hidden pickup" + Distance(((Component)o).transform));
 		if (player != null && heat != player.heatVision.isActive) Log("heat vision " + (player.heatVision.isActive ? "on" : "off") + ", specials left " + player.specialsLeft);
