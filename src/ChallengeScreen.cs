@@ -44,13 +44,13 @@ public class ChallengeScreen : InterfaceScreen
     private const int challengesPerTab = 3;
     
     /// <summary>
-    /// Integer division happens before CeilToInt, so this rounds down: 7 challenges give 2, not 3.
+    /// The last tab's index: 7 challenges give 2, 6 give 1.
     /// </summary>
     private int NumTabs
     {
         get
         {
-            return Mathf.CeilToInt(SessionManager.challenges.Count / challengesPerTab);
+            return (SessionManager.challenges.Count - 1) / challengesPerTab;
         }
     }
     
@@ -58,8 +58,7 @@ public class ChallengeScreen : InterfaceScreen
     {
         get
         {
-            // Tabs run 0 through NumTabs inclusive, so with 6 challenges a third, empty tab is
-            // reachable.
+            // Tabs run 0 through NumTabs inclusive.
             return CurrentTab < NumTabs;
         }
     }

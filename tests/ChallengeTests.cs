@@ -165,7 +165,7 @@ public class ChallengeTests
 	}
 
 	[Theory]
-	[InlineData(3, new[] { "C1,C2,C3" }, Skip = "NumTabs (Count / 3) offers a second page, repeating the third challenge, when the count is a multiple of 3")]
+	[InlineData(3, new[] { "C1,C2,C3" })]
 	[InlineData(4, new[] { "C1,C2,C3", "C4" })]
 	[InlineData(7, new[] { "C1,C2,C3", "C4,C5,C6", "C7" })]
 	public void TheChallengeScreenShowsThreeAPage(int count, string[] pages)
