@@ -13,7 +13,7 @@ public static class Program
 	/// server's files, default the data folder), --server=on, --log-requests=false, --page=on, --user=1001 and
 	/// --user-name=Player (whom the page's login dialog signs in; empty cancels), --friends=id,id (whom the
 	/// friend request dialog picks), --unlocks=id,id (the user's unlocks on the server), --scores=fbId:name:level:ms,...
-	/// (games other users played, for the leaderboards), --cancel-dialogs=false, --realtime=true (frames no faster than real time), --commands=file (default stdin).
+	/// (games other users played, for the leaderboards), --cancel-dialogs=false, --realtime=false (frames no faster than real time; they always are while a download runs), --commands=file (default stdin).
 	/// </summary>
 	public static int Main(string[] args)
 	{
@@ -48,7 +48,7 @@ public static class Program
 		Application.LoadLevel("Menu");
 
 		TextReader input = settings.ContainsKey("commands") ? new StreamReader(settings["commands"]) : Console.In;
-		Commands commands = new Commands(Console.Out, Get(settings, "realtime", "true") == "true");
+		Commands commands = new Commands(Console.Out, Get(settings, "realtime", "false") == "true");
 		string line;
 		while ((line = input.ReadLine()) != null && commands.Run(line)) { }
 
@@ -138,7 +138,7 @@ public class Commands
 	}
 
 	/// <summary>
-	/// Runs n frames, no faster than real time when realTime is set (downloads take real time); a pressed key
+	/// Runs n frames, no faster than real time when realTime is set or a download runs (downloads take real time); a pressed key
 	/// goes up the frame after it went down. Prints each change of the scene's LevelInitialization progress.
 	/// </summary>
 	public void Frames(int n)
@@ -157,7 +157,7 @@ public class Commands
 				output.WriteLine(string.Format("[frame {0}] LevelInitialization progress {1:0.###}{2}", Time.frameCount, shownProgress, shownReady ? ", ready" : ""));
 			}
 
-			if (!realTime) continue;
+			if (!realTime && WWW.pending == 0) { clock = null; ahead = 0f; continue; }
 			if (clock == null) clock = System.Diagnostics.Stopwatch.StartNew();
 			ahead += FrameTime - (float)clock.Elapsed.TotalSeconds;
 			clock.Restart();

@@ -32,6 +32,9 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), UseCookies = true });
 
+		/// <summary>Requests still running (the host paces its frames to real time while there are any).</summary>
+		public static int pending;
+
 		volatile bool done;
 		byte[] bytes = new byte[0];
 		AssetBundle bundle;
@@ -48,6 +51,7 @@ namespace UnityEngine
 			this.url = url;
 			if (AssetBundle.IsRegistered(url)) { done = true; return; }
 			byte[] post = form == null ? null : form.data;
+			System.Threading.Interlocked.Increment(ref pending);
 			Task.Run(() => Fetch(post));
 		}
 
@@ -76,6 +80,7 @@ namespace UnityEngine
 				error = e.Message;
 			}
 			done = true;
+			System.Threading.Interlocked.Decrement(ref pending);
 		}
 
 		// The body as UTF-8 (a byte order mark is dropped).
