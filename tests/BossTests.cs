@@ -6,12 +6,8 @@ using Xunit;
 [Collection("Engine")]
 public class BossTests : IDisposable
 {
-	const float Dt = 1f / 60f;
-
 	public BossTests() { EngineLoop.Reset(); }
 	public void Dispose() { EngineLoop.Reset(); }
-
-	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
 
 	/// <summary>A flying target: LimbLookup with a "Target" limb, PlayerSpeed, a trigger box, moving along its forward.</summary>
 	static GameObject Target(Vector3 position, Vector3 forward, float speed)
@@ -57,7 +53,7 @@ public class BossTests : IDisposable
 			m.floatAudio = Sound();
 			EngineLoop.Prefab(prefab);
 		});
-		Frames(5);
+		Play.Frames(5);
 
 		Vector3 start = new Vector3(300f, 0f, 1000f);
 		Missile missile = ((GameObject)UnityEngine.Object.Instantiate(prefab, start, Quaternion.LookRotation(-start))).GetComponent<Missile>();
@@ -69,12 +65,12 @@ public class BossTests : IDisposable
 
 		float distanceAtImpact = -1f;
 		missile.onImpacted.Subscribe(() => { if (distanceAtImpact < 0f) distanceAtImpact = (missile.transform.position - player.transform.position).magnitude; });
-		Frames(1);
+		Play.Frames(1);
 		// Turned onto the intercept course, not at the target's current position.
 		Assert.True(Angle(missile.transform.forward, intercept - start) < 0.5f);
 		Assert.True(Angle(missile.transform.forward, targetPos - start) > 5f);
 
-		for (int i = 0; i < 300 && distanceAtImpact < 0f; i++) Frames(1);
+		for (int i = 0; i < 300 && distanceAtImpact < 0f; i++) Play.Frames(1);
 		Assert.InRange(distanceAtImpact, 0f, 8f);
 	}
 
@@ -92,7 +88,7 @@ public class BossTests : IDisposable
 			prefab.AddComponent<BoxCollider>().size = Vector3.one * 2f;
 			EngineLoop.Prefab(prefab);
 		});
-		Frames(5);
+		Play.Frames(5);
 
 		// Launched straight up, away from the target; homing takes over after activateAfter.
 		Vector3 start = new Vector3(0f, 0f, 500f);
@@ -102,15 +98,15 @@ public class BossTests : IDisposable
 		bool hit = false;
 		projectile.onImpacted.Subscribe(() => hit = true);
 
-		Frames(6);
+		Play.Frames(6);
 		Assert.True(Angle(shot.transform.forward, Vector3.up) < 0.1f);
-		Frames(12);
+		Play.Frames(12);
 		Vector3 here = shot.transform.position;
 		Vector3 intercept = Math.FirstOrderIntercept(here, Vector3.zero, 250f, player.transform.position, player.GetComponent<PlayerSpeed>().velocity);
-		Frames(1);
+		Play.Frames(1);
 		Assert.True(Angle(shot.transform.forward, intercept - here) < 2f);
 
-		for (int i = 0; i < 240 && !hit; i++) Frames(1);
+		for (int i = 0; i < 240 && !hit; i++) Play.Frames(1);
 		Assert.True(hit);
 		Assert.True(Time.time < 4f);
 	}
@@ -136,23 +132,23 @@ public class BossTests : IDisposable
 			c = Shot(system, new Vector3(0f, 50f, 0f));
 			control.mainScript = a;
 		});
-		Frames(3);
+		Play.Frames(3);
 		Transform cam = control.mainCamera.transform;
 		Assert.True(cam.position.magnitude < 0.01f);
 
 		// A higher layer fading in over 1 s takes its weight from the main layer below it.
 		control.CrossFade(b, 1f, 5);
-		Frames(30);
+		Play.Frames(30);
 		Assert.InRange(cam.position.x, 40f, 60f);
-		Frames(40);
+		Play.Frames(40);
 		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
 
 		// A hard cut on the main layer is hidden by the full layer above; cutting that one to null jumps at once.
 		control.HardCut(c);
-		Frames(1);
+		Play.Frames(1);
 		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
 		control.HardCut(null, 5);
-		Frames(1);
+		Play.Frames(1);
 		Assert.True((cam.position - new Vector3(0f, 50f, 0f)).magnitude < 0.01f);
 		Assert.False(b.playing);
 	}
@@ -177,9 +173,9 @@ public class BossTests : IDisposable
 		// Fades from the channel's volume on the real clock, so slow motion does not stretch it.
 		Time.timeScale = 0.1f;
 		channel.FadeVolume(mute, 0f, 1f);
-		Frames(30);
+		Play.Frames(30);
 		Assert.InRange(channel.GetVolume(), 0.4f, 0.6f);
-		Frames(31);
+		Play.Frames(31);
 		Assert.Equal(0f, channel.GetVolume());
 		Assert.Equal(0f, heard);
 	}
@@ -211,14 +207,14 @@ public class BossTests : IDisposable
 			aside = Prop("aside", new Vector3(200f, 0f, 120f), black, selected);
 			far = Prop("far", new Vector3(0f, 0f, 450f), black, selected);
 		});
-		Frames(4);
+		Play.Frames(4);
 		Assert.Same(selected, ahead.renderer.material.GetTexture("_OutlineColorCode"));
 		Assert.Null(aside.renderer.material.GetTexture("_OutlineColorCode"));
 		Assert.Null(far.renderer.material.GetTexture("_OutlineColorCode"));
 
 		// Turned away: the target leaves the cone and is let go.
 		player.transform.forward = new Vector3(-1f, 0f, 0f);
-		Frames(1);
+		Play.Frames(1);
 		Assert.Same(black, ahead.renderer.material.GetTexture("_OutlineColorCode"));
 	}
 }

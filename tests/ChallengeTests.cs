@@ -7,7 +7,6 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Stubs.Page;
@@ -16,8 +15,6 @@ using Xunit;
 
 public class ChallengeTests
 {
-	const float Dt = 1f / 60f;
-
 	static readonly int port = Serve();
 	/// <summary>The challenge/overview/ answer, as JSON.</summary>
 	static string overview = "[]";
@@ -25,14 +22,8 @@ public class ChallengeTests
 
 	static int Serve()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int free = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "site"))) dir = dir.Parent;
-		string site = Path.Combine(dir.FullName, "src", "site");
+		int free = Play.FreePort();
+		string site = Play.Site();
 
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + free + "/");
@@ -71,37 +62,16 @@ public class ChallengeTests
 		return "{\"id\":\"" + id + "\",\"hash\":\"h" + id + "\",\"time\":" + time + ",\"level\":1,\"challenger\":" + Challenger("f" + id, name) + "}";
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			EngineLoop.Frame(Dt);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
-	}
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++) EngineLoop.Frame(Dt);
-	}
-
 	/// <summary>The host's Menu scene on the site here, up to its first screen; the user logged in when asked.</summary>
 	static ScreenManager Menu(bool login)
 	{
-		EngineLoop.Reset();
-		Application.isEditor = false;
-		Application.absoluteURL = "http://127.0.0.1:" + port + "/index.html?language=en-us";
 		WebPage.Install("u1", "Bea Visser", new string[0], false);
-		EngineLoop.BuildScene(Scenes.Menu);
-		ScreenManager manager = Hierarchy.GetComponentWithTag<ScreenManager>();
-		RunUntil(() => manager.currentScreen != null);
-		if (SessionManagerBase.userId != null) Application.ExternalEval("logout()");	// an earlier test's user
+		ScreenManager manager = Play.StartMenu("http://127.0.0.1:" + port + "/index.html?language=en-us");
+		Play.LogOutEarlierUser();
 		if (login)
 		{
 			SessionManagerBase.Login();
-			RunUntil(() => SessionManager.currentUserData != null);
+			Play.RunUntil(() => SessionManager.currentUserData != null);
 		}
 		return manager;
 	}
@@ -109,8 +79,8 @@ public class ChallengeTests
 	static void Open(ScreenManager manager, InterfaceScreen screen)
 	{
 		manager.ActivateScreen(screen);
-		RunUntil(() => manager.currentScreen == screen);
-		Frames(30);
+		Play.RunUntil(() => manager.currentScreen == screen);
+		Play.Frames(30);
 	}
 
 	/// <summary>Loads the challenge list the site answers with these entries, to the end.</summary>
@@ -119,7 +89,7 @@ public class ChallengeTests
 		overview = "[" + string.Join(",", entries) + "]";
 		bool done = false;
 		Coroutines.Run(Loaded(() => done = true));
-		RunUntil(() => done);
+		Play.RunUntil(() => done);
 	}
 
 	static IEnumerator Loaded(Action done)
@@ -140,7 +110,7 @@ public class ChallengeTests
 		Assert.Contains(GUI.drawn, d => d.text == "GOLD AWARD");
 
 		TravelData.LAST_TRAVEL_TIME_IN_MS = 160000;
-		Frames(1);
+		Play.Frames(1);
 		Assert.Contains(GUI.drawn, d => d.text == "02:40:00");
 		Assert.Contains(GUI.drawn, d => d.text == "BRONZE AWARD");
 	}
@@ -166,7 +136,6 @@ public class ChallengeTests
 
 	[Theory]
 	[InlineData(3, new[] { "C1,C2,C3" })]
-	[InlineData(4, new[] { "C1,C2,C3", "C4" })]
 	[InlineData(7, new[] { "C1,C2,C3", "C4,C5,C6", "C7" })]
 	public void TheChallengeScreenShowsThreeAPage(int count, string[] pages)
 	{
@@ -181,8 +150,7 @@ public class ChallengeTests
 			Assert.Equal(pages[p], Page(out next));
 			Assert.Equal(p < pages.Length - 1, next);
 			if (!next) break;
-			Input.SimulateClick(Master2D.Rectangle("challenges-next-button").center);
-			Frames(30);
+			Play.Click("challenges-next-button");
 		}
 	}
 

@@ -2,36 +2,12 @@
 // allow_console gate (config.json.txt read beside a page in a temporary folder).
 using System;
 using System.IO;
-using System.Threading;
 using Stubs.Page;
 using UnityEngine;
 using Xunit;
 
 public class ConsoleTests
 {
-	const float Dt = 1f / 60f;
-
-	/// <summary>Runs frames until done, with real time for the downloads (at most 10 s).</summary>
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			EngineLoop.Frame(Dt);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
-	}
-
-	/// <summary>One frame with the key down, one with it up.</summary>
-	static void Press(KeyCode key)
-	{
-		Input.SimulateKeyDown(key);
-		EngineLoop.Frame(Dt);
-		Input.SimulateKeyUp(key);
-		EngineLoop.Frame(Dt);
-	}
-
 	[Fact]
 	public void TheScriptsCbAnswerIsTheResult()
 	{
@@ -43,7 +19,7 @@ public class ConsoleTests
 		string answer = null;
 		req.onComplete += (rq) => answer = rq.result;
 		req.Start();
-		RunUntil(() => answer != null);
+		Play.RunUntil(() => answer != null);
 
 		Assert.Equal("42", answer);
 	}
@@ -69,8 +45,8 @@ public class ConsoleTests
 		Assert.False(console.enabled);
 
 		// Until the config has arrived the key does nothing.
-		RunUntil(() => { if (!console.enabled) Press(KeyCode.BackQuote); return console.enabled; });
-		Press(KeyCode.BackQuote);
+		Play.RunUntil(() => { if (!console.enabled) Play.Press(KeyCode.BackQuote); return console.enabled; });
+		Play.Press(KeyCode.BackQuote);
 		Assert.False(console.enabled);
 	}
 
@@ -80,9 +56,9 @@ public class ConsoleTests
 	public void WithoutAllowConsoleBackquoteDoesNothing(string config)
 	{
 		JSConsole console = StartConsole(config);
-		RunUntil(() => { lock (EngineLoop.log) return EngineLoop.log.Exists(line => line.Contains("Console disabled.")); });
+		Play.RunUntil(() => { lock (EngineLoop.log) return EngineLoop.log.Exists(line => line.Contains("Console disabled.")); });
 
-		Press(KeyCode.BackQuote);
+		Play.Press(KeyCode.BackQuote);
 		Assert.False(console.enabled);
 	}
 }

@@ -5,46 +5,23 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class DataTests
 {
-	const float Dt = 1f / 60f;
-
-	/// <summary>The shipped site folder (src/site), found above the test's output folder.</summary>
-	static string Site()
-	{
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "site"))) dir = dir.Parent;
-		return Path.Combine(dir.FullName, "src", "site");
-	}
-
 	/// <summary>A copy of the shipped site in a temporary folder, changed by edit.</summary>
 	static string SiteCopy(Action<string> edit)
 	{
 		string copy = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(Site(), "*", SearchOption.AllDirectories))
+		foreach (string file in Directory.GetFiles(Play.Site(), "*", SearchOption.AllDirectories))
 		{
-			string to = Path.Combine(copy, Path.GetRelativePath(Site(), file));
+			string to = Path.Combine(copy, Path.GetRelativePath(Play.Site(), file));
 			Directory.CreateDirectory(Path.GetDirectoryName(to));
 			File.Copy(file, to);
 		}
 		edit(Path.Combine(copy, "external", "localization"));
 		return copy;
-	}
-
-	/// <summary>Runs frames until done, with real time for the downloads (at most 10 s).</summary>
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			EngineLoop.Frame(Dt);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
 	}
 
 	/// <summary>Starts the page at site with the given query and runs Localization through LevelInitialization.</summary>
@@ -57,7 +34,7 @@ public class DataTests
 			init = new GameObject("LevelInitialization").AddComponent<LevelInitialization>();
 			init.initializers = new List<Initializer> { init.gameObject.AddComponent<Localization>() };
 		});
-		RunUntil(() => init.ready);
+		Play.RunUntil(() => init.ready);
 	}
 
 	// ---- Translator
@@ -94,8 +71,8 @@ public class DataTests
 	{
 		EngineLoop.Reset();
 		Translator t = new Translator("{\"sheet\":{\"game_logo\":\"any/folder/en-us.game_logo.png\"}}", "test");
-		t.DownloadImages(new Uri(Path.Combine(Site(), "external", "localization")).AbsoluteUri + "/");
-		RunUntil(() => t.GetTexture("game_logo").width == 4);
+		t.DownloadImages(new Uri(Path.Combine(Play.Site(), "external", "localization")).AbsoluteUri + "/");
+		Play.RunUntil(() => t.GetTexture("game_logo").width == 4);
 	}
 
 	// ---- Localization
@@ -103,14 +80,14 @@ public class DataTests
 	[Fact]
 	public void PlaceholdersAreReplacedByTheirValues()
 	{
-		LoadLocalization(Site(), "?language=en-us");
+		LoadLocalization(Play.Site(), "?language=en-us");
 		Assert.Equal("City finished", Localization.Translate("level_finished", new Localization.Replacement("level-name", "City")));
 	}
 
 	[Fact]
 	public void TheLanguageParameterPicksItsSheet()
 	{
-		LoadLocalization(Site(), "?language=nl-nl");
+		LoadLocalization(Play.Site(), "?language=nl-nl");
 		Assert.Equal("Start spel", Localization.Translate("intro_play_game"));
 		Assert.Equal(4, Localization.GetImage("Images", "game_logo").width);
 	}
@@ -118,7 +95,7 @@ public class DataTests
 	[Fact]
 	public void ALanguageWithoutASheetUsesTheDefaultLanguage()
 	{
-		LoadLocalization(Site(), "?language=fr-fr");
+		LoadLocalization(Play.Site(), "?language=fr-fr");
 		Assert.Equal("Play game", Localization.Translate("intro_play_game"));
 	}
 

@@ -2,34 +2,19 @@
 // pause screen, through the real classes, the host's level scenes and the engine stand-in's frame loop.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class RaceTests : IDisposable
 {
-	const float Dt = 1f / 60f;
-
 	public RaceTests() { EngineLoop.Reset(); }
 	public void Dispose() { EngineLoop.Reset(); }
 
-	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
-
-	/// <summary>Runs frames until done (at most 20 s of real time, for the menu's downloads).</summary>
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(20);
-		while (!done() && DateTime.Now < end)
-		{
-			EngineLoop.Frame(Dt);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
-	}
+	/// <summary>Seconds of real time a wait may take (the level's and the menu's downloads).</summary>
+	const int Wait = 20;
 
 	static void AssertNear(Vector3 expected, Vector3 actual, float tolerance)
 	{
@@ -121,7 +106,7 @@ public class RaceTests : IDisposable
 	static RoadTraveller StartLevel()
 	{
 		EngineLoop.BuildScene(Scenes.LevelDebug);
-		RunUntil(() => PlayerSpawner.Instance.instance != null);
+		Play.RunUntil(() => PlayerSpawner.Instance.instance != null, Wait);
 		return PlayerSpawner.Instance.instance;
 	}
 
@@ -148,11 +133,11 @@ public class RaceTests : IDisposable
 
 		float changedAt = -1;
 		player.onSegmentChanged += (from, to) => { if (changedAt < 0) changedAt = Time.time; };
-		RunUntil(() => road.firstSeg != start[0]);
+		Play.RunUntil(() => road.firstSeg != start[0], Wait);
 
 		// Three seconds after the first change the first segment went and one more came at the end.
 		Assert.Equal(3f, Time.time - changedAt, 1);
-		Frames(1);
+		Play.Frames(1);
 		Assert.True(start[0] == null);
 		List<Segment> now = Chain(road);
 		Assert.Same(start[1], now[0]);
@@ -177,86 +162,54 @@ public class RaceTests : IDisposable
 		int finished = 0, ended = 0;
 		GameEvents.instance.playerFinished.Subscribe(() => finished++);
 		GameEvents.instance.gameEnded.Subscribe(() => ended++);
-		Frames(60);
+		Play.Frames(60);
 		Assert.Equal(0, finished);
 
 		SetDistance(player, RaceController.RACE_DISTANCE - 10f);
-		Frames(60);
+		Play.Frames(60);
 		Assert.Equal(1, finished);
 		Assert.True(player.raceDone);
 		Assert.True(TravelData.LAST_TRAVEL_TIME_IN_MS > 500);
-		Frames(240);
+		Play.Frames(240);
 		Assert.Equal(1, finished);
 		Assert.Equal(1, ended);
 	}
 
 	// ---- pause, through the host's menu (the shipped site read from disk) and city level
 
-	static string Site()
-	{
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "site"))) dir = dir.Parent;
-		return Path.Combine(dir.FullName, "src", "site");
-	}
-
-	static void Click(string id)
-	{
-		Input.SimulateClick(Master2D.Rectangle(id).center);
-		Frames(2);
-	}
-
-	static void Press(KeyCode key)
-	{
-		Input.SimulateKeyDown(key);
-		Frames(1);
-		Input.SimulateKeyUp(key);
-		Frames(1);
-	}
-
 	[Fact]
 	public void PauseStopsTimeAndThePlayerAndContinueResumes()
 	{
 		EngineLoop.RegisterLevel("Menu", Scenes.Menu);
 		EngineLoop.RegisterLevel("GameCity", Scenes.LevelCity);
-		Application.isEditor = false;
-		Application.absoluteURL = new Uri(Path.Combine(Site(), "index.html")).AbsoluteUri + "?language=en-us";
-		EngineLoop.BuildScene(Scenes.Menu);
-		ScreenManager manager = Hierarchy.GetComponentWithTag<ScreenManager>();
-		RunUntil(() => manager.currentScreen != null);
-		if (manager.currentScreen is Intro)
-		{
-			Frames(80);
-			Click("intro-big-button-001");
-		}
-		RunUntil(() => manager.currentScreen is MainMenu);
-		Frames(30);
-		Click("menu-load-level-button");
-		RunUntil(() => manager.currentScreen is LoadingScreen);
-		Frames(60);
-		Click("loading-ready-to-play-button");
-		RunUntil(() => manager.currentScreen is GameScreen);
-		Press(KeyCode.Space);	// skips the city intro
-		RunUntil(() => PlayerSpawner.Instance != null && PlayerSpawner.Instance.instance != null && PlayerSpawner.Instance.instance.distanceFlown > 100f);
+		ScreenManager manager = Play.OpenMainMenu();
+		Play.Click("menu-load-level-button", 2);
+		Play.RunUntil(() => manager.currentScreen is LoadingScreen, Wait);
+		Play.Frames(60);
+		Play.Click("loading-ready-to-play-button", 2);
+		Play.RunUntil(() => manager.currentScreen is GameScreen, Wait);
+		Play.Press(KeyCode.Space);	// skips the city intro
+		Play.RunUntil(() => PlayerSpawner.Instance != null && PlayerSpawner.Instance.instance != null && PlayerSpawner.Instance.instance.distanceFlown > 100f, Wait);
 		RoadTraveller player = PlayerSpawner.Instance.instance;
 
-		Press(KeyCode.P);
+		Play.Press(KeyCode.P);
 		Assert.IsType<PauseScreen>(manager.currentScreen);
 		Assert.True(Game.Paused);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(player.GetComponent<PlayerInput>().enabled);
 		float distance = player.distanceFlown, clock = TravelData.TRAVEL_TIME;
-		Frames(60);
+		Play.Frames(60);
 		Assert.Equal(distance, player.distanceFlown);
 		Assert.Equal(clock, TravelData.TRAVEL_TIME);
 		Assert.Contains(GUI.drawn, d => d.text == "CONTINUE PLAYING");
 
-		Click("pause-continue");
-		Frames(5);
+		Play.Click("pause-continue", 2);
+		Play.Frames(5);
 		Assert.IsType<GameScreen>(manager.currentScreen);
 		Assert.False(Game.Paused);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(player.GetComponent<PlayerInput>().enabled);
-		Frames(30);
+		Play.Frames(30);
 		Assert.True(player.distanceFlown > distance);
 	}
 }

@@ -3,8 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Stubs.Page;
 using Stubs.Server;
@@ -13,23 +11,12 @@ using Xunit;
 
 public class SessionTests
 {
-	const float Dt = 1f / 60f;
-
 	static readonly int port = StartServer();
 
 	static int StartServer()
 	{
-		int free = FreePort();
+		int free = Play.FreePort();
 		GameServer.Start(free, Path.GetTempPath());
-		return free;
-	}
-
-	static int FreePort()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int free = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
 		return free;
 	}
 
@@ -39,18 +26,6 @@ public class SessionTests
 		EngineLoop.Reset();
 		Application.isEditor = false;
 		Application.absoluteURL = "http://127.0.0.1:" + port + "/index.html";
-	}
-
-	/// <summary>Runs frames until done, with real time for the requests (at most 10 s).</summary>
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			EngineLoop.Frame(Dt);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
 	}
 
 	static WWW Fetch(string url)
@@ -98,10 +73,11 @@ public class SessionTests
 		GameServer.Seed("2001", "2,3", "");
 		WebPage.Install("2001", "Ada Lovelace", new string[0], false);
 		EngineLoop.BuildScene(() => new GameObject("SessionManager").AddComponent<SessionManager>());
-		EngineLoop.Frame(Dt);
+		Play.Frames(1);
+		Play.LogOutEarlierUser();
 
 		SessionManagerBase.Login();
-		RunUntil(() => SessionManager.currentUserData != null);
+		Play.RunUntil(() => SessionManager.currentUserData != null);
 		Assert.Equal("2001", SessionManagerBase.userId);
 		Assert.Equal("Ada Lovelace", SessionManager.currentUserData.name);
 		Assert.Equal("Ada", SessionManager.currentUserData.firstName);
@@ -109,7 +85,7 @@ public class SessionTests
 		Assert.False(SessionManager.IsItemAvailable(1));
 
 		SessionManagerBase.Logout();
-		RunUntil(() => !SessionManagerBase.busy);
+		Play.RunUntil(() => !SessionManagerBase.busy);
 		Assert.False(SessionManagerBase.loggedIn);
 		Assert.Null(SessionManager.currentUserData);
 		Assert.False(SessionManager.IsItemAvailable(2));
@@ -132,11 +108,11 @@ public class SessionTests
 				new Stage { stageId = GameStagesEnum.STAGE_CITY },
 			};
 		});
-		EngineLoop.Frame(Dt);
+		Play.Frames(1);
 		bool done = false;
 		board.onScoresDownloaded += () => done = true;
 		board.Download();
-		RunUntil(() => done);
+		Play.RunUntil(() => done);
 		return board;
 	}
 
@@ -155,7 +131,7 @@ public class SessionTests
 		Assert.Equal(new[] { "1 Eve Test 130000", "2 Bram Smit 131669", "3 Anna Visser 132826" }, board.Rows());
 
 		// Server down: no scores, so the board draws its error line.
-		Application.absoluteURL = "http://127.0.0.1:" + FreePort() + "/index.html";
+		Application.absoluteURL = "http://127.0.0.1:" + Play.FreePort() + "/index.html";
 		Assert.Null(StartBoard().Rows());
 	}
 }

@@ -11,8 +11,6 @@ using Xunit;
 
 public class StartupTests
 {
-	const float Dt = 1f / 60f;
-
 	/// <summary>Takes a number of frames, reporting its share done.</summary>
 	class StepInitializer : Initializer
 	{
@@ -75,7 +73,7 @@ public class StartupTests
 		List<float> progress = new List<float>();
 		for (int i = 0; i < 300 && manager.currentScreen == null; i++)
 		{
-			EngineLoop.Frame(Dt);
+			Play.Frames(1);
 			progress.Add(init.progress);
 		}
 
@@ -87,7 +85,7 @@ public class StartupTests
 		Assert.Same(start, manager.currentScreen);
 		Assert.Equal(1, start.activations);
 
-		EngineLoop.Frame(Dt);
+		Play.Frames(1);
 		Assert.Contains(GUI.drawn, d => d.kind == "Label" && d.text == "start");
 	}
 
@@ -111,8 +109,8 @@ public class StartupTests
 			a.deactivates.Add(c);
 			a.unlockOnFailure.Add(d);
 		});
-		EngineLoop.Frame(Dt);
-		EngineLoop.Frame(Dt);
+		Play.Frames(1);
+		Play.Frames(1);
 
 		c.ActivatePhase(null);
 		a.ActivatePhase(null);
