@@ -136,6 +136,7 @@ public class ChallengeTests
 
 	[Theory]
 	[InlineData(3, new[] { "C1,C2,C3" })]
+	[InlineData(4, new[] { "C1,C2,C3", "C4" })]
 	[InlineData(7, new[] { "C1,C2,C3", "C4,C5,C6", "C7" })]
 	public void TheChallengeScreenShowsThreeAPage(int count, string[] pages)
 	{

@@ -52,6 +52,7 @@ public class MenuTests
 	[Theory]
 	// Scales with the screen: twice the design screen doubles it.
 	[InlineData("intro-big-button-001", 1900, 1000, 710, 640, 480, 120)]
+	[InlineData("intro-big-button-001", 1425, 500, 532.5f, 320, 360, 60)]
 	// Keeps its pixel size, its top right corner at the same share of the screen.
 	[InlineData("AV_FULLSCREEN", 1900, 1000, 1852, 12, 40, 40)]
 	public void AspectConvertsAnElementToTheScreenSize(string id, int width, int height, float x, float y, float w, float h)
