@@ -61,9 +61,8 @@ public class CityIntroCutscenePhase : LevelPhase {
 		while(true) {
 			if (Input.GetKeyDown(KeyCode.Space)) {
 				cut.StopCutscene();				
-				// Stopped by name, which works because DoStuff was started with the string
-				// overload.
-				StopCoroutine("DoStuff");
+				// Stops DoStuff and the DoSlowDown it started, which would re-add the slow motion.
+				StopAllCoroutines();
 				// Time scale must be restored here, or a skip during the slow-down leaves the game
 				// in slow motion.
 				TimeManager.RemoveTimeModifier(this);
