@@ -1,5 +1,6 @@
 // The data the game loads: Translator's sheet rules, Localization's fallbacks (run on the engine
-// stand-in's frame loop against the shipped site in src/site), GhostData's JSON round trip.
+// stand-in's frame loop against the shipped site in src/site), GhostData's JSON round trip,
+// BundleLibrary's loading of a bundle's asset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,6 +118,34 @@ public class DataTests
 		Directory.Delete(site, true);
 		Assert.Equal("intro_play_game", Localization.Translate("intro_play_game"));
 		Assert.Contains(EngineLoop.log, line => line.Contains("Unable to retreive translation file") && line.Contains("game.en-us.json"));
+	}
+
+	// ---- BundleLibrary
+
+	[Fact]
+	public void ABundleLoadsTheAssetNamedLikeItAndTwoRequestsGetTheSameAsset()
+	{
+		EngineLoop.Reset();
+		string dataPath = Application.dataPath;
+		Application.dataPath = "/games/hero";
+		try
+		{
+			Texture2D rock = new Texture2D(8, 8) { name = "Rock" };
+			AssetBundle.Register("file:///games/hero/bundles/Rock.unity3d", new Texture2D(8, 8) { name = "Moss" }, rock);
+			BundleLibrary library = null;
+			EngineLoop.BuildScene(() => library = new GameObject("BundleLibrary").AddComponent<BundleLibrary>());
+
+			BundleHandle first, second;
+			library.LoadAsset("Rock", out first);
+			library.LoadAsset("Rock", out second);
+			Play.RunUntil(() => first.isDone && second.isDone);
+			Assert.Same(rock, first.content);
+			Assert.Same(rock, second.content);
+		}
+		finally
+		{
+			Application.dataPath = dataPath;
+		}
 	}
 
 	// ---- GhostData

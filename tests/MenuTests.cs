@@ -1,5 +1,5 @@
 // The main menu through the real screens of the host's Menu scene (the shipped site read from disk), and
-// Aspect's conversion of layout elements to other screen sizes.
+// Aspect's conversion of layout elements to other screen sizes; the full screen toggle (AV button, F key).
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +47,25 @@ public class MenuTests
 		Assert.True(menu.CurrentStage.IsPlayable);
 		Play.Click("menu-load-level-button");
 		Play.RunUntil(() => manager.currentScreen is LoadingScreen);
+	}
+
+	[Fact]
+	public void TheFullScreenButtonAndTheFKeyToggleFullScreen()
+	{
+		Play.OpenMainMenu();
+		try
+		{
+			Play.Click("AV_FULLSCREEN");
+			Assert.True(Screen.fullScreen);
+			Assert.Equal(1920, Screen.width);
+			Play.Press(KeyCode.F);
+			Assert.False(Screen.fullScreen);
+			Assert.Equal(950, Screen.width);
+		}
+		finally
+		{
+			Screen.SetResolution(960, 600, false);
+		}
 	}
 
 	[Theory]

@@ -1,5 +1,6 @@
-// The race: the road's curves and their cache, RoadManager's append/delete rule, the finish event and the
-// pause screen, through the real classes, the host's level scenes and the engine stand-in's frame loop.
+// The race: the road's curves and their cache, RoadManager's append/delete rule, the finish event, pickups,
+// the city intro and the pause screen, through the real classes, the host's level scenes and the engine
+// stand-in's frame loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,6 +174,56 @@ public class RaceTests : IDisposable
 		Play.Frames(240);
 		Assert.Equal(1, finished);
 		Assert.Equal(1, ended);
+	}
+
+	/// <summary>A copy of the level's own pickup with that effect, put on the player's path a little ahead.</summary>
+	static GameObject PickupAhead(RoadTraveller player, System.Type effect)
+	{
+		GameObject prefab = Hierarchy.GetComponentWithTag<SegmentPool>().areas[0].prefabs
+			.Select(p => p.GetComponentInChildren<SpawnPickupOnStart>()).First(s => s != null && s.prefabToSpawn.GetComponentInChildren(effect) != null).prefabToSpawn;
+		return (GameObject)UnityEngine.Object.Instantiate(prefab, player.position + player.transform.forward * 20f, Quaternion.identity);
+	}
+
+	[Fact]
+	public void FlyingThroughAnEnergyPickupAddsEnergyAndThroughAShieldPickupPutsTheShieldOn()
+	{
+		RoadTraveller player = StartLevel();
+		Play.Frames(10);
+		player.energyControl.useEnergy(50f);
+
+		// Still on the Start segment, which has no pickups of its own.
+		GameObject energy = PickupAhead(player, typeof(PickupEffect_Energy));
+		Play.Frames(30);
+		Assert.True(energy == null);
+		Assert.Equal(0.65f, player.energyControl.energyPercentage, 3);
+
+		Assert.False(player.shieldControl.shieldActive);
+		GameObject shield = PickupAhead(player, typeof(PickupEffect_SelsarexShield));
+		Play.Frames(30);
+		Assert.True(shield == null);
+		Assert.True(player.shieldControl.shieldActive);
+		Assert.Equal(Segment.Type.Start, player.currentSegment.type);
+	}
+
+	[Fact]
+	public void TheCityIntroPlaysAndHandsOverToTheRaceAndASkipInTheTakeOffSlowDownLeavesFullSpeed()
+	{
+		EngineLoop.BuildScene(Scenes.LevelCity);
+		CityIntroCutscenePhase intro = (CityIntroCutscenePhase)UnityEngine.Object.FindObjectOfType(typeof(CityIntroCutscenePhase));
+		Game game = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
+		Play.RunUntil(() => intro.running, Wait);
+		Assert.True(intro.cut.playing);
+		Assert.False(game.running);
+
+		// The take-off shot slows time down; Space there skips the rest.
+		Play.RunUntil(() => Time.timeScale < 1f, Wait);
+		Assert.True(intro.cut.playing);
+		Play.Press(KeyCode.Space);
+		Play.RunUntil(() => game.running, Wait);
+		Assert.False(intro.cut.playing);
+		Play.RunUntil(() => PlayerSpawner.Instance.instance != null, Wait);
+		Play.Frames(120);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	// ---- pause, through the host's menu (the shipped site read from disk) and city level

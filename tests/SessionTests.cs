@@ -1,5 +1,6 @@
 // The session and the leaderboards against the server and page stand-ins (one server, on a free port, for
-// the whole run), and Web.ParseRequest on good, failed, tampered and malformed answers.
+// the whole run), and Web.ParseRequest on good, failed, tampered and malformed answers,
+// and the developer overlays (SessionTester, SocialTest) in editor mode.
 using System;
 using System.IO;
 using System.Linq;
@@ -89,6 +90,47 @@ public class SessionTests
 		Assert.False(SessionManagerBase.loggedIn);
 		Assert.Null(SessionManager.currentUserData);
 		Assert.False(SessionManager.IsItemAvailable(2));
+	}
+
+	/// <summary>Clicks the first control the last frame drew with that text, and lets it answer.</summary>
+	static void ClickDrawn(string text)
+	{
+		Input.SimulateClick(GUI.drawn.First(d => d.text == text).rect.center);
+		Play.Frames(2);
+	}
+
+	[Fact]
+	public void InEditorModeTheSessionTesterLogsInAndOutAndSocialTestSavesToTheServer()
+	{
+		Begin();
+		Application.isEditor = true;
+		try
+		{
+			GameServer.Seed("2002", "", "");
+			WebPage.Install("2002", "Grace Hopper", new string[0], false);
+			EngineLoop.BuildScene(Scenes.Menu);
+			Play.Frames(1);
+			Play.LogOutEarlierUser();
+
+			// The tester draws first, so its Login and Logout take the clicks; only it draws the profile's name.
+			ClickDrawn("Login");
+			Play.RunUntil(() => SessionManager.currentUserData != null);
+			Play.Frames(1);
+			Assert.Equal("2002", SessionManagerBase.userId);
+			Person me = SessionManager.currentUserData;
+			Assert.Contains(GUI.drawn, d => d.text == me.name + " (" + me.facebookId + ")");
+
+			ClickDrawn("Save");
+			Play.RunUntil(() => GUI.drawn.Any(d => d.text == "Save successfull"));
+
+			ClickDrawn("Logout");
+			Play.RunUntil(() => !SessionManagerBase.loggedIn && !SessionManagerBase.busy);
+			Assert.Null(SessionManager.currentUserData);
+		}
+		finally
+		{
+			Application.isEditor = false;
+		}
 	}
 
 	/// <summary>The real global board, its rows read as "rank name time".</summary>
