@@ -112,7 +112,6 @@ public class ChallengeScreen : InterfaceScreen
         SessionManagerBase.onLogout += HandleOnLogout;
 
 		buttonManager.SubscribeButton("loading-main-menu-button", false);
-		ManageChallengeButtons();
 	}
 
     public override void Deactivate()
@@ -134,6 +133,16 @@ public class ChallengeScreen : InterfaceScreen
 
     private void HandleOnLogin()
     {
+        StartCoroutine(LoadChallenges());
+    }
+
+    /// <summary>
+    /// A challenge link opens this screen before the challengers bar has loaded the list.
+    /// </summary>
+    IEnumerator LoadChallenges()
+    {
+        if(SessionManager.challenges == null) yield return SessionManager.LoadChallenges();
+        ManageChallengeButtons();
     }
 
     private void HandleOnLogout()
