@@ -156,6 +156,22 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void AChallengeLinkOpensTheScreenBeforeTheListIsLoadedAndTheScreenLoadsIt()
+	{
+		ScreenManager manager = Menu(true);
+		run++;
+		overview = "[" + Entry("link" + run, "1000", "Dan Smit") + "]";
+		Assert.Null(SessionManager.challenges);
+		Open(manager, manager.GetComponentInChildren<ChallengeScreen>());
+		Play.RunUntil(() => SessionManager.challenges != null);
+		Play.Frames(2);
+
+		bool next;
+		Assert.Equal("Dan", Page(out next));
+		Assert.DoesNotContain(EngineLoop.log, l => l.Contains("NullReferenceException"));
+	}
+
+	[Fact]
 	public void TheGhostMovesBetweenTwoSamplesWithTheClock()
 	{
 		EngineLoop.Reset();
