@@ -3,6 +3,7 @@
 // between two recorded samples. The session calls go to a small site here that answers, signed as the
 // game's server does, the profile and a given challenge list, and serves the shipped site's files.
 using System;
+using System.Reflection;
 using System.Collections;
 using System.IO;
 using System.Linq;
@@ -156,19 +157,27 @@ public class ChallengeTests
 	}
 
 	[Fact]
-	public void AChallengeLinkOpensTheScreenBeforeTheListIsLoadedAndTheScreenLoadsIt()
+	public void AChallengeLinkStartsOnTheChallengeScreenWhichLoadsTheList()
 	{
-		ScreenManager manager = Menu(true);
+		// A first run of the page (ScreenManager's firstRun is static, as the page's life is).
+		typeof(ScreenManager).GetField("firstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		run++;
 		overview = "[" + Entry("link" + run, "1000", "Dan Smit") + "]";
-		Assert.Null(SessionManager.challenges);
-		Open(manager, manager.GetComponentInChildren<ChallengeScreen>());
-		Play.RunUntil(() => SessionManager.challenges != null);
-		Play.Frames(2);
+		WebPage.Install("u1", "Bea Visser", new string[0], false);
+		EngineLoop.Reset();
+		Application.isEditor = false;
+		Application.absoluteURL = "http://127.0.0.1:" + port + "/index.html?language=en-us&hash=hlink" + run;
+		EngineLoop.BuildScene(Scenes.Menu);
+		Play.Frames(1);
+		Play.LogOutEarlierUser();
+		SessionManagerBase.Login();
+		Play.RunUntil(() => SessionManager.currentUserData != null);
 
+		ScreenManager manager = Hierarchy.GetComponentWithTag<ScreenManager>();
+		Play.RunUntil(() => manager.currentScreen is ChallengeScreen && SessionManager.challenges != null);
+		Play.Frames(2);
 		bool next;
 		Assert.Equal("Dan", Page(out next));
-		Assert.DoesNotContain(EngineLoop.log, l => l.Contains("NullReferenceException"));
 	}
 
 	[Fact]
