@@ -73,6 +73,8 @@ public class ChallengeTests
 		{
 			SessionManagerBase.Login();
 			Play.RunUntil(() => SessionManager.currentUserData != null);
+			// The main menu's challengers bar loads the list on login: that answer must not land after a test's own.
+			if (manager.currentScreen is MainMenu) Play.RunUntil(() => SessionManager.challenges != null);
 		}
 		return manager;
 	}
