@@ -218,7 +218,7 @@ public class ChallengeScreen : InterfaceScreen
 
 
 		GUI.enabled = true;
-		// Logged out, the list is gone while the screen fades back.
+		// No list while it loads, or once logged out while the screen fades back.
 		if(SessionManager.challenges == null) return;
 		
 		for(int i = 0; i < challengesPerTab; i++)
