@@ -311,9 +311,8 @@ public class ChallengeScreen : InterfaceScreen
 		
         yield return StartCoroutine("RemoveChallengeCo", challenge);
 
-		// After removal, a count that divides evenly by three is taken to mean the page is empty,
-		// so it steps back.
-		if(SessionManager.challenges.Count %  challengesPerTab == 0)
+		// After removal, it steps back only when the page it is on no longer exists.
+		if(CurrentTab > NumTabs)
 		{
 			// no more challenges...
 			Debug.Log("No challenges remaining this page!");

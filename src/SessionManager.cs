@@ -399,9 +399,10 @@ public class SessionManager : SessionManagerBase
 			Screen.fullScreen = false;
 		}
 
-		System.TimeSpan t = TimeSpan.FromMilliseconds(ghost.time);
+		// The ghost's time is the race time in seconds.
+		System.TimeSpan t = TimeSpan.FromMilliseconds(Mathf.RoundToInt(ghost.time * 1000f));
 		// Only the minute, second and millisecond parts are shown, so whole hours are dropped. For
-		// example 135486 ms becomes "02:15:486", and 3,735,486 ms shows as "02:15:486" as well.
+		// example 135.486 s becomes "02:15:486", and 3,735.486 s shows as "02:15:486" as well.
 		string time = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds);
 		string message = Localization.Translate("apprequest_msg", new Localization.Replacement("time", time));
 		

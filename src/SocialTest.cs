@@ -13,6 +13,8 @@ public class SocialTest : MonoBehaviour
     float offset;
     WWW currentRequest;
     string feedback = string.Empty;
+    // The hash of the game the last Save stored; before any Save, one that no server holds.
+    string savedHash = "somehash";
 
     /// <summary>
     /// Two button rows plus three margins: 20*2 + 4*3 = 52.
@@ -122,14 +124,14 @@ public class SocialTest : MonoBehaviour
         object response = Web.ParseRequest(currentRequest);
         // Only the fail string is a failure; a parsed table (the stored game) is a success.
         feedback = (response as string == "RESPONSE_FAIL") ? "Save failed" : "Save successfull";
+        if(response is Hashtable) savedHash = (response as Hashtable)["hash"].ToString();
         // Cleared last so the buttons re-enable only after parsing.
         currentRequest = null;
     }
 
     IEnumerator DownloadTest()
     {
-        // Fixed test hash; it always requests the same record.
-        string hash = "somehash";
+        string hash = savedHash;
 
         currentRequest = Web.Call(string.Format("api/game/{0}/", hash));
         feedback = string.Format("Loading gamedata: {0}", hash);

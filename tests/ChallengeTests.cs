@@ -1,6 +1,6 @@
 // Challenges and the result screen through the host's Menu scene: the award on two race times, the
-// challenge list with a bad entry among good ones, the challenge screen's pages, and the ghost's replay
-// between two recorded samples. The session calls go to a small site here that answers, signed as the
+// challenge list with a bad entry among good ones, the challenge screen's pages and removals, the friend
+// request's time, and the ghost's replay between two recorded samples. The session calls go to a small site here that answers, signed as the
 // game's server does, the profile and a given challenge list, and serves the shipped site's files.
 using System;
 using System.Reflection;
@@ -38,6 +38,7 @@ public class ChallengeTests
 				byte[] body = null;
 				if (path == "/user/profile/") body = Signed("{\"user\":" + Challenger("u1", "Bea Visser") + ",\"unlocks\":[]}");
 				else if (path == "/challenge/overview/") body = Signed(overview);
+				else if (path == "/challenge/hide/") body = Signed("{}");
 				else if (File.Exists(file)) body = File.ReadAllBytes(file);
 				else c.Response.StatusCode = 404;
 				if (body != null) c.Response.OutputStream.Write(body, 0, body.Length);
@@ -137,11 +138,12 @@ public class ChallengeTests
 		return string.Join(",", GUI.drawn.Where(d => d.style == "challengesTabTextStyle").Select(d => d.text.Split(' ')[0]));
 	}
 
+	/// <summary>Walks the pages, then goes back the given number and removes that page's first challenge.</summary>
 	[Theory]
-	[InlineData(3, new[] { "C1,C2,C3" })]
-	[InlineData(4, new[] { "C1,C2,C3", "C4" })]
-	[InlineData(7, new[] { "C1,C2,C3", "C4,C5,C6", "C7" })]
-	public void TheChallengeScreenShowsThreeAPage(int count, string[] pages)
+	[InlineData(3, new[] { "C1,C2,C3" }, 0, "C2,C3")]
+	[InlineData(4, new[] { "C1,C2,C3", "C4" }, 0, "C1,C2,C3")]
+	[InlineData(7, new[] { "C1,C2,C3", "C4,C5,C6", "C7" }, 1, "C5,C6,C7")]
+	public void TheChallengeScreenShowsThreeAPageAndARemovalStepsBackOnlyFromAGonePage(int count, string[] pages, int back, string afterRemoval)
 	{
 		ScreenManager manager = Menu(true);
 		run++;
@@ -156,6 +158,23 @@ public class ChallengeTests
 			if (!next) break;
 			Play.Click("challenges-next-button");
 		}
+
+		for (int b = 0; b < back; b++) Play.Click("challenges-previous-button");
+		Play.Click("challenges-0-remove", 1);
+		Play.RunUntil(() => SessionManager.challenges.Count == count - 1);
+		Play.Frames(60);
+		Assert.Equal(afterRemoval, Page(out next));
+	}
+
+	[Fact]
+	public void TheFriendRequestCarriesTheRaceTime()
+	{
+		Menu(true);
+		WebPage.cancelDialogs = true;
+		ArrayList positions = new ArrayList { new PositionData(0, Vector3.zero, Vector3.forward, 0), new PositionData(157.09f, Vector3.forward, Vector3.forward, 1) };
+		SessionManager.CreateChallenge(new SessionManager.GameReference("1", "h1"), new GhostData(positions, 5));
+		Play.Frames(2);
+		Assert.Contains("Log: [PAGE] Friend request: Can you beat my time of 02:37:90?", EngineLoop.log);
 	}
 
 	[Fact]

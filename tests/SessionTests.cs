@@ -100,7 +100,7 @@ public class SessionTests
 	}
 
 	[Fact]
-	public void InEditorModeTheSessionTesterLogsInAndOutAndSocialTestSavesToTheServer()
+	public void InEditorModeTheSessionTesterLogsInAndOutAndSocialTestSavesAndLoadsTheSavedGame()
 	{
 		Begin();
 		Application.isEditor = true;
@@ -120,8 +120,12 @@ public class SessionTests
 			Person me = SessionManager.currentUserData;
 			Assert.Contains(GUI.drawn, d => d.text == me.name + " (" + me.facebookId + ")");
 
+			ClickDrawn("Load");
+			Play.RunUntil(() => GUI.drawn.Any(d => d.text == "Loading failed"));
 			ClickDrawn("Save");
 			Play.RunUntil(() => GUI.drawn.Any(d => d.text == "Save successfull"));
+			ClickDrawn("Load");
+			Play.RunUntil(() => GUI.drawn.Any(d => d.text != null && d.text.StartsWith("Loaded:") && d.text.Contains("\"seed\"")));
 
 			ClickDrawn("Logout");
 			Play.RunUntil(() => !SessionManagerBase.loggedIn && !SessionManagerBase.busy);

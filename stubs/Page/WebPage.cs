@@ -52,8 +52,9 @@ function logout() {
 	callUnity('logout', '');
 }
 
-// The friend request dialog: answers {request, to} or, when cancelled, nothing.
+// The friend request dialog, which shows its message: answers {request, to} or, when cancelled, nothing.
 function createChallenge(hash, message, go, method) {
+	show('Friend request: ' + message);
 	if (facebook.cancelDialogs()) { getUnity().SendMessage(go, method, ''); return; }
 	var answer = { request: String(++requestCount), to: JSON.parse(facebook.friendIds()) };
 	getUnity().SendMessage(go, method, JSON.stringify(answer));
@@ -77,6 +78,7 @@ function shareChallengeResult(message, fbId, go, method) {
 			engine.SetValue("unitySendMessage", new Action<string, string, string>(SendMessage));
 			engine.SetValue("server", new Bridge());
 			engine.SetValue("facebook", new Facebook());
+			engine.SetValue("show", new Action<string>(text => Debug.Log("[PAGE] " + text)));
 			engine.Execute(Script);
 
 			Application.externalCall = (function, args) => Run(() => engine.Invoke(function, args));
