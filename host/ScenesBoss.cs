@@ -10,11 +10,14 @@ public static partial class Scenes
 
 	// ---- bosses
 
-	/// <summary>Gives the area its boss and puts that boss (the chopper or a dropship) into the scene.</summary>
+	/// <summary>Gives the area its boss and puts that boss (the chopper, one for all its areas, or a dropship) into the scene.</summary>
 	static SegmentArea Boss(SegmentArea area, SegmentArea.BossType type)
 	{
 		area.bossType = type;
-		if (type == SegmentArea.BossType.ChopperForwards || type == SegmentArea.BossType.ChopperSideways) Chopper();
+		if (type == SegmentArea.BossType.ChopperForwards || type == SegmentArea.BossType.ChopperSideways)
+		{
+			if (Object.FindObjectOfType(typeof(Chopper)) == null) Chopper();
+		}
 		else Dropship(type == SegmentArea.BossType.DropshipA);
 		return area;
 	}
@@ -56,11 +59,16 @@ public static partial class Scenes
 		go.tag = "Missile";
 		Trigger(go, 3f);
 		Missile missile = go.AddComponent<Missile>();
+		missile.maxRotation = 0f;
 		missile.missileTrailFX = Child(go.transform, "Trail");
 		missile.missileTrailFX.AddComponent<ParticleSystem>();
 		missile.missileExplodeFX = Effect("MissileDetonation");
 		missile.missilePlayer = go.AddComponent<AudioPlayer>();
 		missile.floatAudio = Audio("missile-float", SFX);
+		// It flies straight at first (no steering of its own) and homes in on the player half a second after
+		// launch; it explodes once past the player.
+		go.AddComponent<Homing>().activateAfter = 0.5f;
+		go.AddComponent<DetonateWhenPastTarget>();
 		MissileExplode explode = go.AddComponent<MissileExplode>();
 		explode.missileTrailFX = missile.missileTrailFX;
 		GameObject explosion = new GameObject("MissileExplosion");
@@ -288,8 +296,9 @@ public static partial class Scenes
 }
 
 /// <summary>
-/// The host's log of the level: phases, the intro's shots, bosses, shots fired, hits on the player and its
-/// speed, heat vision beams and broken targets, x-ray, the music players and the music channel.
+/// The host's log of the level: phases, the intro's shots, bosses, shots fired and exploding, hits and crashes
+/// and the player's speed, crash effects, the camera's shake and hit camera, heat vision beams and broken
+/// targets, x-ray, the music players and the music channel.
 /// </summary>
 public class HostLog : MonoBehaviour
 {
@@ -297,7 +306,8 @@ public class HostLog : MonoBehaviour
 	readonly Dictionary<Object, bool> running = new Dictionary<Object, bool>();
 	string music = "";
 	float nextMusic, finishShot;
-	bool slow, heat, xrayLook, blink;
+	bool slow, heat, xrayLook, blink, shaking, hitCam, chopperMoving;
+	Vector3 chopperAt;
 
 	public static void Log(string line) { Debug.Log(string.Format("[host] {0:0.00}s {1}", Time.time, line)); }
 
@@ -314,7 +324,7 @@ public class HostLog : MonoBehaviour
 		GameEvents.instance.gameEnded.Subscribe(OnEnded);
 	}
 
-	void OnBossArrived() { Log("boss arrived: " + Boss() + Speed()); }
+	void OnBossArrived() { Log("boss arrived in the " + player.currentSegment.area.name + ": " + Boss() + Speed()); }
 	void OnBossLeft() { Log("boss left" + Speed()); }
 	void OnXRayOn() { Log("x-ray on, specials left " + player.specialsLeft); }
 	void OnXRayOff() { Log("x-ray off"); }
@@ -331,7 +341,7 @@ public class HostLog : MonoBehaviour
 		foreach (System.Type type in new[] { typeof(Chopper), typeof(DropshipBase) })
 		{
 			Component boss = Object.FindObjectOfType(type) as Component;
-			if (boss != null) return string.Format("{0} {1:0} units from the player", boss.name, (boss.transform.position - player.position).magnitude);
+			if (boss != null) return boss.name + Distance(boss.transform);
 		}
 		return "?";
 	}
@@ -356,7 +366,23 @@ public class HostLog : MonoBehaviour
 				running[shot] = shot.playing;
 			}
 		foreach (Object o in Object.FindObjectsOfType(typeof(Projectile)))
-			if (seen.Add(o)) Log(o.name + " fired from " + Pos(((Component)o).transform.position) + Distance(((Component)o).transform));
+			if (seen.Add(o)) Fired((Projectile)o);
+		foreach (Object o in Object.FindObjectsOfType(typeof(ParticleSystem)))
+			if (o.name.EndsWith("FX(Clone)") && seen.Add(o)) Log("effect " + o.name.Replace("(Clone)", ""));
+		Chopper chopper = Object.FindObjectOfType(typeof(Chopper)) as Chopper;
+		float moved = chopper != null ? (chopper.transform.position - chopperAt).magnitude : 0f;
+		if (moved > 20f) Log("chopper placed at " + Pos(chopper.transform.position) + Distance(chopper.transform));
+		else if (moved > 0.1f != chopperMoving) Log("chopper " + (moved > 0.1f ? "moves" : "stops") + " at " + Pos(chopper.transform.position) + Distance(chopper.transform));
+		chopperMoving = moved > 0.1f && moved <= 20f;
+		if (chopper != null) chopperAt = chopper.transform.position;
+		CameraShaker shaker = Object.FindObjectOfType(typeof(CameraShaker)) as CameraShaker;
+		bool shake = shaker != null && (float)typeof(CameraShaker).GetField("shakeMagnitude", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shaker) != 0f;
+		if (shake != shaking) Log(shake ? "camera shakes" : "camera shake over");
+		shaking = shake;
+		CameraControl cameras = Hierarchy.GetComponentWithTag<CameraControl>("CameraSystem");
+		bool close = cameras != null && cameras.layers.Exists(l => l.layerNumber == 1000 && l.weight > 0f);
+		if (close != hitCam) Log(close ? "hit camera blends in" : "hit camera gone");
+		hitCam = close;
 		foreach (Object o in Object.FindObjectsOfType(typeof(ParticleBeam)))
 			if (seen.Add(o)) Log("heat vision beam fired, specials left " + player.specialsLeft);
 		foreach (Object o in Object.FindObjectsOfType(typeof(Destruction)))
@@ -398,10 +424,32 @@ public class HostLog : MonoBehaviour
 
 	static string Pos(Vector3 v) { return string.Format("({0:0},{1:0},{2:0})", v.x, v.y, v.z); }
 
-	static string Distance(Transform t) { return player == null ? "" : string.Format(", {0:0} units from the player", (t.position - player.position).magnitude); }
+	static string Distance(Transform t)
+	{
+		if (player == null) return "";
+		Vector3 d = t.position - player.position;
+		return string.Format(", {0:0} units from the player, {1:0} to its right", d.magnitude, Vector3.Dot(d, player.transform.right));
+	}
+
+	/// <summary>Logs a shot and, once, its explosion: on the player or past it, where, and how far it turned since it was first seen.</summary>
+	static void Fired(Projectile shot)
+	{
+		Log(shot.name + " fired from " + Pos(shot.transform.position) + Distance(shot.transform));
+		Vector3 launched = shot.transform.forward;
+		bool exploded = false;
+		shot.onImpacted.Subscribe(() => {
+			if (exploded || player == null) return;
+			exploded = true;
+			bool hit = (player.position - shot.transform.position).magnitude < 8f;
+			Log(string.Format("{0} exploded {1} the player{2}, turned {3:0} degrees since launch", shot.name, hit ? "on" : "past", Distance(shot.transform), Vector3.Angle(launched, shot.transform.forward)));
+		});
+	}
 }
 
-/// <summary>Logs the shots that hit the player, with its speed then and a moment later.</summary>
+/// <summary>
+/// Logs the shots that hit the player and the obstacles it crashes into and leaves (steering, crash sound),
+/// with its speed then and a moment later.
+/// </summary>
 public class HostHitLog : MonoBehaviour
 {
 	RoadTraveller traveller;
@@ -410,10 +458,26 @@ public class HostHitLog : MonoBehaviour
 
 	void OnTriggerEnter(Collider c)
 	{
-		if (c.tag != "Missile") return;
-		HostLog.Log(string.Format("{0} hit the player: speed {1:0.0}, energy {2:0}{3}", c.name, traveller.forward_speed, traveller.energyControl.energyPercentage * 100f, traveller.shieldControl.shieldActive ? ", shield on" : ""));
+		if (c.tag == "Missile") HostLog.Log(string.Format("{0} hit the player: speed {1:0.0}, energy {2:0}{3}", c.name, traveller.forward_speed, traveller.energyControl.energyPercentage * 100f, traveller.shieldControl.shieldActive ? ", shield on" : ""));
+		else if (Obstacle(c)) HostLog.Log("crashed into " + Crash(c));
+		else return;
 		StopCoroutine("After");
 		StartCoroutine("After");
+	}
+
+	void OnTriggerExit(Collider c)
+	{
+		if (Obstacle(c)) HostLog.Log("left " + Crash(c));
+	}
+
+	/// <summary>What PlayerCollider takes for a crash: any tag but pickups, missiles and the particle colliders.</summary>
+	static bool Obstacle(Collider c) { return c.tag != "Pickup" && c.tag != "Missile" && (!c.tag.EndsWith("Collider") || c.tag == "BuildingCollider"); }
+
+	string Crash(Collider c)
+	{
+		AudioPlayer sound = traveller.playerCollider.crashPlayer;
+		return string.Format("{0} ({1}): speed {2:0.0}, energy {3:0}, steering {4}{5}{6}", c.name, c.tag, traveller.forward_speed, traveller.energyControl.energyPercentage * 100f,
+			traveller.inputLost ? "lost" : "free", traveller.shieldControl.shieldActive ? ", shield on" : "", sound.isPlaying && sound.source.time < 0.001f ? ", crash sound " + sound.source.clip.name : "");
 	}
 
 	System.Collections.IEnumerator After()

@@ -11,28 +11,36 @@ public static partial class Scenes
 	// The level's pickup prefabs, made before its segments, which spawn them.
 	static GameObject energyPickup, shieldPickup, superPickup;
 
-	/// <summary>The city: downtown avenues, over a bridge to the harbour front (the chopper's) and back; it opens with the intro.</summary>
+	/// <summary>
+	/// The city: downtown avenues, over a bridge to the harbour front (the chopper's, coming on) or the docks
+	/// (the chopper's, swinging out to the side), and back; it opens with the intro. Buildings stand on the
+	/// right of the avenues and piers.
+	/// </summary>
 	public static void LevelCity()
 	{
 		Pickups();
 		Level(
-			Area("Downtown", 4, 8, new[] { "Harbour" }, Bend("Bridge", 500, 0, 30, null),
+			Area("Downtown", 4, 8, new[] { "Harbour", "Docks" }, Bend("Bridge", 500, 0, 30, null),
 				Straight("Start", Segment.Type.Start, 400, 0, null),
-				Straight("Avenue", Segment.Type.Road, 400, 0, energyPickup),
+				Obstacle(Straight("Avenue", Segment.Type.Road, 400, 0, energyPickup), "Building", "BuildingCollider"),
 				Bend("Corner", 350, 30, 0, shieldPickup),
 				Bend("CornerLeft", 350, -30, 0, energyPickup),
 				Bend("Overpass", 400, 0, 25, null),
 				Bend("Underpass", 400, 0, -25, null),
 				Straight("FinishAvenue", Segment.Type.End, 500, 0, null)),
 			Boss(Area("Harbour", 3, 6, new[] { "Downtown" }, null,
-				Straight("Pier", Segment.Type.Road, 450, 0, energyPickup),
+				Obstacle(Straight("Pier", Segment.Type.Road, 450, 0, energyPickup), "Building", "BuildingCollider"),
 				Bend("Quay", 400, 20, 0, superPickup),
 				Bend("QuayLeft", 400, -20, 0, shieldPickup),
-				Straight("FinishPier", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.ChopperForwards));
+				Straight("FinishPier", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.ChopperForwards),
+			Boss(Area("Docks", 3, 5, new[] { "Downtown" }, null,
+				Straight("Wharf", Segment.Type.Road, 450, 0, energyPickup),
+				Bend("Basin", 400, -25, 0, shieldPickup),
+				Straight("FinishWharf", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.ChopperSideways));
 		CityIntro();
 	}
 
-	/// <summary>The canyon: a river bed between walls and a high plateau (a dropship's).</summary>
+	/// <summary>The canyon: a river bed between walls and a high plateau (a dropship's); rocks stand on the right of the gorge and the mesa.</summary>
 	public static void LevelCanyon()
 	{
 		Pickups();
@@ -41,15 +49,15 @@ public static partial class Scenes
 				Straight("Start", Segment.Type.Start, 400, 0, null),
 				Bend("Meander", 400, 35, 0, energyPickup),
 				Bend("MeanderLeft", 400, -35, 0, shieldPickup),
-				Straight("Gorge", Segment.Type.Road, 350, 0, energyPickup),
+				Obstacle(Straight("Gorge", Segment.Type.Road, 350, 0, energyPickup), "Rock", "Rock"),
 				Straight("FinishGorge", Segment.Type.End, 500, 0, null)),
 			Boss(Area("Plateau", 3, 6, new[] { "RiverBed" }, Bend("Descent", 500, 0, -60, null),
-				Straight("Mesa", Segment.Type.Road, 500, 0, superPickup),
+				Obstacle(Straight("Mesa", Segment.Type.Road, 500, 0, superPickup), "Rock", "Rock"),
 				Bend("Ridge", 450, 25, 10, energyPickup),
 				Straight("FinishMesa", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.DropshipB));
 	}
 
-	/// <summary>Space: an orbit lane and an asteroid field (a dropship's).</summary>
+	/// <summary>Space: an orbit lane and an asteroid field (a dropship's); a steel girder crosses the right of the gap.</summary>
 	public static void LevelSpace()
 	{
 		Pickups();
@@ -63,7 +71,7 @@ public static partial class Scenes
 			Boss(Area("Asteroids", 3, 6, new[] { "Orbit" }, null,
 				Bend("Slalom", 400, -30, 0, energyPickup),
 				Bend("SlalomRight", 400, 30, 0, superPickup),
-				Straight("Gap", Segment.Type.Road, 350, 0, shieldPickup),
+				Obstacle(Straight("Gap", Segment.Type.Road, 350, 0, shieldPickup), "Girder", "Steel"),
 				Straight("FinishGap", Segment.Type.End, 500, 0, null)), SegmentArea.BossType.DropshipA));
 	}
 
@@ -233,10 +241,15 @@ public static partial class Scenes
 		collider.crashSoundsSteelOut.Add(Audio("crash-steel-out", Channel.Identifier.SFX));
 		traveller.playerCollider = collider;
 
+		// The crash effects are named "...FX": the host's log names each one that appears.
 		ImpactEffectSpawner effects = go.AddComponent<ImpactEffectSpawner>();
-		GameObject fx = Effect("ImpactFX");
-		effects.effect = effects.impactExplosionFX = effects.exitBuildingFX = effects.impactBuildingFX = fx;
-		effects.impactSteel = effects.insideEffect = effects.explosionFX = effects.buildingExplosion = effects.smokeTrail = fx;
+		effects.effect = Effect("ImpactFX");
+		effects.impactBuildingFX = Effect("BuildingImpactFX");
+		effects.exitBuildingFX = Effect("BuildingExitFX");
+		effects.impactSteel = Effect("SteelImpactFX");
+		effects.insideEffect = Effect("Inside");
+		effects.buildingExplosion = Effect("BuildingExplosion");
+		effects.impactExplosionFX = effects.explosionFX = effects.smokeTrail = Effect("MissileHit");
 		effects.traveller = traveller;
 		effects.impactEffectLocation = t;
 		collider.effectSpawner = effects;
@@ -366,6 +379,24 @@ public static partial class Scenes
 		return go;
 	}
 
+	/// <summary>
+	/// An obstacle trigger halfway along the segment, on the right at the edge of the steering range (the
+	/// player flies up to half the road's width, 15, from its middle): steering right runs into it. Its box is
+	/// narrow and short enough that its world box misses the middle and the left however the road turns.
+	/// </summary>
+	static GameObject Obstacle(GameObject segment, string name, string tag)
+	{
+		Curve curve = segment.GetComponent<Segment>().curveObject.curve;
+		GameObject go = Child(segment.transform, name);
+		go.tag = tag;
+		go.transform.localPosition = curve.Evaluate(0.5f) + Vector3.Cross(Vector3.up, curve.Derivative(0.5f).normalized) * 17f;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4f, 40f, 20f);
+		EngineLoop.Prefab(segment);
+		return segment;
+	}
+
 	// ---- the host's look at the race
 
 	/// <summary>One line of race state: player distance, speed, steering, energy (and the boost bar), shield, clock, progress, road.</summary>
@@ -382,10 +413,10 @@ public static partial class Scenes
 		for (Segment s = road.firstSeg; s != null; s = s.connectedSegment) chain.Add(s.name.Replace("(Clone)", "") + (s == player.currentSegment ? "*" : ""));
 		Vector3 p = player.position;
 		output.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
-			"distance={0:0.0} speed={1:0.0} pos=({2:0.0},{3:0.0},{4:0.0}) steer=({5:0.00},{6:0.00}) energy={7:0.0} boostbar={8:0.00} boosting={9} shield={10} time={11:0.00} progress={12:0.000} timeScale={13} seed={14} road={15}",
+			"distance={0:0.0} speed={1:0.0} pos=({2:0.0},{3:0.0},{4:0.0}) steer=({5:0.00},{6:0.00}) steeringLost={16} energy={7:0.0} boostbar={8:0.00} boosting={9} shield={10} time={11:0.00} progress={12:0.000} timeScale={13} seed={14} road={15}",
 			player.distanceFlown, player.forward_speed, p.x, p.y, p.z, player.xInput, player.yInput,
 			player.energyControl.energyPercentage * 100f, shown, player.boosting, player.shieldControl.shieldActive,
-			TravelData.TRAVEL_TIME, race.progress, Time.timeScale, SegmentPool.mySpecialRandomSeed, string.Join(" ", chain)));
+			TravelData.TRAVEL_TIME, race.progress, Time.timeScale, SegmentPool.mySpecialRandomSeed, string.Join(" ", chain), player.inputLost));
 	}
 
 	/// <summary>

@@ -1,5 +1,5 @@
 // The race: the road's curves and their cache, RoadManager's append/delete rule, the finish event, pickups,
-// the city intro and the pause screen, through the real classes, the host's level scenes and the engine
+// a crash into a building, the city intro and the pause screen, through the real classes, the host's level scenes and the engine
 // stand-in's frame loop.
 using System;
 using System.Collections.Generic;
@@ -224,6 +224,52 @@ public class RaceTests : IDisposable
 		Play.RunUntil(() => PlayerSpawner.Instance.instance != null, Wait);
 		Play.Frames(120);
 		Assert.Equal(1f, Time.timeScale);
+	}
+
+	/// <summary>A copy of the level's own obstacle with that tag, put on the player's path a little ahead.</summary>
+	static GameObject ObstacleAhead(RoadTraveller player, string tag)
+	{
+		GameObject prefab = Hierarchy.GetComponentWithTag<SegmentPool>().areas.SelectMany(a => a.prefabs)
+			.SelectMany(p => p.GetComponentsInChildren<BoxCollider>()).First(c => c.tag == tag).gameObject;
+		return (GameObject)UnityEngine.Object.Instantiate(prefab, player.position + player.transform.forward * 30f, player.transform.rotation);
+	}
+
+	static float Shake()
+	{
+		CameraShaker shaker = (CameraShaker)UnityEngine.Object.FindObjectOfType(typeof(CameraShaker));
+		return (float)typeof(CameraShaker).GetField("shakeMagnitude", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shaker);
+	}
+
+	[Fact]
+	public void ABuildingCostsEnergyAndSteeringInsideAndOnLeavingSteeringReturnsSpeedDropsAndTheCameraShakesButAShieldKeepsAll()
+	{
+		EngineLoop.BuildScene(Scenes.LevelCity);
+		CityIntroCutscenePhase intro = (CityIntroCutscenePhase)UnityEngine.Object.FindObjectOfType(typeof(CityIntroCutscenePhase));
+		Play.RunUntil(() => intro.running, Wait);
+		Play.Press(KeyCode.Space);
+		Play.RunUntil(() => PlayerSpawner.Instance.instance != null && PlayerSpawner.Instance.instance.forward_speed == RoadTraveller.DEFAULT_SPEED, Wait);
+		RoadTraveller player = PlayerSpawner.Instance.instance;
+		Play.Frames(60);
+
+		ObstacleAhead(player, "BuildingCollider");
+		Play.RunUntil(() => player.inputLost, 1);
+		Assert.Equal(0.75f, player.energyControl.energyPercentage, 3);
+		Assert.Equal(0f, Shake());
+		Play.RunUntil(() => !player.inputLost, 1);
+		Play.Frames(1);
+		Assert.NotEqual(0f, Shake());
+		Play.Frames(4);
+		Assert.True(player.forward_speed < RoadTraveller.DEFAULT_SPEED - 10f);
+
+		// Under a shield: no energy, steering or speed lost, and no shake.
+		PickupAhead(player, typeof(PickupEffect_SelsarexShield));
+		Play.RunUntil(() => player.shieldControl.shieldActive && player.forward_speed == RoadTraveller.DEFAULT_SPEED && Shake() == 0f, 3);
+		ObstacleAhead(player, "BuildingCollider");
+		bool lost = false;
+		for (int i = 0; i < 60; i++) { Play.Frames(1); lost |= player.inputLost || Shake() != 0f; }
+		Assert.False(lost);
+		Assert.Equal(0.75f, player.energyControl.energyPercentage, 3);
+		Assert.Equal(RoadTraveller.DEFAULT_SPEED, player.forward_speed);
 	}
 
 	// ---- pause, through the host's menu (the shipped site read from disk) and city level

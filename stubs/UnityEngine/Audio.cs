@@ -36,6 +36,9 @@ namespace UnityEngine
 			get { return playing && clip != null && (loop || Time.time - startTime < clip.length); }
 		}
 
+		// Seconds into the clip.
+		public float time { get { return pausedAt >= 0f ? pausedAt : isPlaying ? Time.time - startTime : 0f; } }
+
 		// Starts the clip from its beginning, or resumes it after Pause.
 		public void Play()
 		{
