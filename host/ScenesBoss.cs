@@ -191,7 +191,6 @@ public static partial class Scenes
 		SpawnOnStart cache = Child(segment.transform, "HiddenPickup").AddComponent<SpawnOnStart>();
 		cache.transform.localPosition = curve.Evaluate(0.25f);
 		cache.prefabToSpawn = hidden;
-		EngineLoop.Prefab(segment);
 	}
 
 	static T ImageEffect<T>(GameObject camera) where T : ImageEffectBase

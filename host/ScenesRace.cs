@@ -153,7 +153,7 @@ public static partial class Scenes
 		Ghost(spawner, hud);
 
 		Powers(cameras, spawner.prefab, areas);
-		// Powers puts props on the segment prefabs: they are part of the prefabs too.
+		// Obstacle and Powers put children on the segment prefabs: they are part of the prefabs too.
 		foreach (SegmentArea area in areas) foreach (GameObject prefab in area.prefabs) EngineLoop.Prefab(prefab);
 	}
 
@@ -393,7 +393,6 @@ public static partial class Scenes
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
 		box.size = new Vector3(4f, 40f, 20f);
-		EngineLoop.Prefab(segment);
 		return segment;
 	}
 

@@ -1,6 +1,6 @@
 // The race: the road's curves and their cache, RoadManager's append/delete rule, the finish event, pickups,
-// a crash into a building, the city intro and the pause screen, through the real classes, the host's level scenes and the engine
-// stand-in's frame loop.
+// a crash into a building, the city intro and the pause screen, through the real classes, the host's level
+// scenes and the engine stand-in's frame loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
