@@ -264,11 +264,11 @@ public class RaceTests : IDisposable
 		// Under a shield: no energy, steering or speed lost, and no shake.
 		PickupAhead(player, typeof(PickupEffect_SelsarexShield));
 		Play.RunUntil(() => player.shieldControl.shieldActive && player.forward_speed == RoadTraveller.DEFAULT_SPEED && Shake() == 0f, 3);
+		float energy = player.energyControl.energyPercentage;	// the road's own energy pickups may add to it
 		ObstacleAhead(player, "BuildingCollider");
 		bool lost = false;
-		for (int i = 0; i < 60; i++) { Play.Frames(1); lost |= player.inputLost || Shake() != 0f; }
+		for (int i = 0; i < 60; i++) { Play.Frames(1); lost |= player.inputLost || Shake() != 0f || player.energyControl.energyPercentage < energy; }
 		Assert.False(lost);
-		Assert.Equal(0.75f, player.energyControl.energyPercentage, 3);
 		Assert.Equal(RoadTraveller.DEFAULT_SPEED, player.forward_speed);
 	}
 
