@@ -37,7 +37,7 @@ public class SessionManager : SessionManagerBase
 		challenges = null;
 		lastSavedGame = null;
 		currentGhostData = null;
-		challenges = null;
+		currentChallenge = null;
 		challengeRequest = null;
 	}
 
@@ -123,8 +123,9 @@ public class SessionManager : SessionManagerBase
 			unlockIds.Add(id);
 
 			// The local unlock list changes before the request is sent, so IsItemAvailable reports
-			// the new items right away, whether or not the save succeeds.
-			if(!unlocks.Contains(id))	
+			// the new items right away, whether or not the save succeeds; with no list (logged out,
+			// or a failed profile load after a logout) only the request is sent.
+			if(unlocks != null && !unlocks.Contains(id))	
 				unlocks.Add(id);
 		}
 
@@ -210,7 +211,7 @@ public class SessionManager : SessionManagerBase
 
 		if(Application.isEditor)
 		{
-			responseData = (Hashtable)JSON.JsonDecode("{\"id\":1,\"hash\":\"hash1\"");
+			responseData = (Hashtable)JSON.JsonDecode("{\"id\":1,\"hash\":\"hash1\"}");
 		}
 		else
 		{
@@ -403,7 +404,7 @@ public class SessionManager : SessionManagerBase
 		System.TimeSpan t = TimeSpan.FromMilliseconds(Mathf.RoundToInt(ghost.time * 1000f));
 		// Only the minute, second and millisecond parts are shown, so whole hours are dropped. For
 		// example 135.486 s becomes "02:15:486", and 3,735.486 s shows as "02:15:486" as well.
-		string time = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds);
+		string time = string.Format("{0:D2}:{1:D2}:{2:D3}", t.Minutes, t.Seconds, t.Milliseconds);
 		string message = Localization.Translate("apprequest_msg", new Localization.Replacement("time", time));
 		
 		// This can return three results: The challengeRequest data;
@@ -645,7 +646,7 @@ public class SessionManager : SessionManagerBase
 
 		if(Application.isEditor)
 		{
-			responseData = (Hashtable)JSON.JsonDecode("{\"id\":1,\"hash\":\"hash1\"");
+			responseData = (Hashtable)JSON.JsonDecode("{\"id\":1,\"hash\":\"hash1\"}");
 		}
 		else
 		{
@@ -702,8 +703,10 @@ public class SessionManager : SessionManagerBase
 		else
 		{
 			Debug.Log(string.Format("[SESSION] Challenge '{0}' hidden,", c.hash));
-			// The local list is only changed after the server did not report failure.
-			challenges.Remove(c);
+			// The local list is only changed after the server did not report failure, and only
+			// while there is one (none after a logout or a failed load).
+			if(challenges != null)
+				challenges.Remove(c);
 		}
 	}
 

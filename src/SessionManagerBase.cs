@@ -218,7 +218,10 @@ public class SessionManagerBase : MonoBehaviour
     {
         if(string.IsNullOrEmpty(userId))
         {
-            // if not loggedin, we are not supposed to get logged out
+            // if not loggedin, we are not supposed to get logged out; a logout asked for then
+            // still ends.
+            if(status == Status.LOGGING_OUT)
+                status = Status.LOGGED_OUT;
 
             return;
         }

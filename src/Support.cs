@@ -17,11 +17,12 @@ public class Support
 	public static readonly Version unityVersion;
    
 	/// <summary>
-	/// Version throws on strings it cannot parse, which would break every use of this class.
+	/// Only the leading numbers are read ("4.6.9f1" gives 4.6.9): Version throws on strings it
+	/// cannot parse, which would break every use of this class.
 	/// </summary>
 	static Support()
 	{
-		unityVersion = new Version(Application.unityVersion);
+		unityVersion = new Version(System.Text.RegularExpressions.Regex.Match(Application.unityVersion, @"^\d+(\.\d+)+").Value);
 		Debug.Log(string.Format("Unity version: {0}\n({1})", unityVersion, Application.unityVersion));
 	}
 	

@@ -174,7 +174,7 @@ public class ChallengeTests
 		ArrayList positions = new ArrayList { new PositionData(0, Vector3.zero, Vector3.forward, 0), new PositionData(157.09f, Vector3.forward, Vector3.forward, 1) };
 		SessionManager.CreateChallenge(new SessionManager.GameReference("1", "h1"), new GhostData(positions, 5));
 		Play.Frames(2);
-		Assert.Contains("Log: [PAGE] Friend request: Can you beat my time of 02:37:90?", EngineLoop.log);
+		Assert.Contains("Log: [PAGE] Friend request: Can you beat my time of 02:37:090?", EngineLoop.log);
 	}
 
 	[Fact]

@@ -68,7 +68,13 @@ public class SessionTests
 	}
 
 	[Fact]
-	public void LoginLoadsTheProfileAndUnlocksFromTheServerAndLogoutClearsThem()
+	public void SupportWorksOnAnEngineVersionWithAReleaseSuffix()
+	{
+		Assert.Equal("?level=3&name=Ada+Lovelace", Support.MakeQuery(new System.Collections.Generic.Dictionary<string, string> { { "level", "3" }, { "name", "Ada Lovelace" } }));
+	}
+
+	[Fact]
+	public void LoginLoadsTheProfileAndUnlocksFromTheServerAndLogoutClearsThemAndTheChallenge()
 	{
 		Begin();
 		GameServer.Seed("2001", "2,3", "");
@@ -84,12 +90,20 @@ public class SessionTests
 		Assert.Equal("Ada", SessionManager.currentUserData.firstName);
 		Assert.True(SessionManager.IsItemAvailable(2) && SessionManager.IsItemAvailable(3));
 		Assert.False(SessionManager.IsItemAvailable(1));
+		SessionManager.AcceptChallenge(Challenge.Create("session-1", "nosuchhash", 1000, 1, null));
 
 		SessionManagerBase.Logout();
 		Play.RunUntil(() => !SessionManagerBase.busy);
 		Assert.False(SessionManagerBase.loggedIn);
 		Assert.Null(SessionManager.currentUserData);
 		Assert.False(SessionManager.IsItemAvailable(2));
+		Assert.Null(SessionManager.currentChallenge);
+
+		// Logged out, a logout still ends and an unlock is still sent (the server refuses it).
+		SessionManagerBase.Logout();
+		Play.RunUntil(() => !SessionManagerBase.busy, 2);
+		SessionManager.UnlockItems(4);
+		Play.RunUntil(() => EngineLoop.log.Any(l => l.Contains("[SESSION] Unlock could not be saved")), 2);
 	}
 
 	/// <summary>Clicks the first control the last frame drew with that text, and lets it answer.</summary>

@@ -18,7 +18,7 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return !isEditor; } }
 		public static RuntimePlatform platform { get { return isEditor ? RuntimePlatform.WindowsEditor : RuntimePlatform.WindowsWebPlayer; } }
-		public static string unityVersion { get { return "4.6.9"; } }
+		public static string unityVersion { get { return "4.6.9f1"; } }
 
 		/// <summary>The page address (with its parameters).</summary>
 		public static string absoluteURL { get; set; } = "";
