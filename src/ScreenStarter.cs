@@ -76,12 +76,13 @@ public class ScreenManager : MonoBehaviour
 
 	public void ActivateScreen(InterfaceScreen screen, bool fadeToBlack, float fadeDuration)
 	{
-		// Stopping by name only affects coroutines started by name; this one is started from an
-		// IEnumerator.
-		StopCoroutine("_ActivateScreen");
-		StartCoroutine(_ActivateScreen(new Transition(screen, fadeToBlack), fadeDuration));
+		// A running transition is stopped through its IEnumerator, as it was not started by name.
+		if(activating != null) StopCoroutine(activating);
+		activating = _ActivateScreen(new Transition(screen, fadeToBlack), fadeDuration);
+		StartCoroutine(activating);
 	}
 	
+	private IEnumerator activating;
 	private static bool firstRun = true;
 	
 	private IEnumerator _ActivateScreen(Transition transition, float fadeDuration)

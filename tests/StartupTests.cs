@@ -48,7 +48,7 @@ public class StartupTests
 	}
 
 	[Fact]
-	public void InitializersRunWithRisingProgressThenTheStartScreenOpens()
+	public void InitializersRunWithRisingProgressThenTheStartScreenOpensAndANewerScreenReplacesAFadingOne()
 	{
 		EngineLoop.Reset();
 		Application.absoluteURL = "http://127.0.0.1/index.html?language=en-us";
@@ -87,6 +87,14 @@ public class StartupTests
 
 		Play.Frames(1);
 		Assert.Contains(GUI.drawn, d => d.kind == "Label" && d.text == "start");
+
+		// A screen asked for while another transition still fades replaces it: the first never opens.
+		TestScreen skipped = Add<TestScreen>("skipped"), next = Add<TestScreen>("next");
+		manager.ActivateScreen(skipped);
+		Play.Frames(2);
+		manager.ActivateScreen(next);
+		Play.RunUntil(() => manager.currentScreen == next);
+		Assert.Equal(0, skipped.activations);
 	}
 
 	[Fact]
