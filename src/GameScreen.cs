@@ -22,11 +22,14 @@ public class GameScreen : InterfaceScreen
 	}
 	
     /// <summary>
-    /// Only the three known scenes report a start event; any other scene sends nothing.
+    /// Only the three known scenes report a start event; any other scene, or no stage set (a level
+    /// scene loaded directly), sends nothing.
     /// </summary>
     void HandleAnalytics()
     {
         string msg = string.Empty;
+        if(GameStages.currentStage == null)
+            return;
 		switch(GameStages.currentStage.SceneName)
 		{
 			case "GameCity":

@@ -309,4 +309,16 @@ public class RaceTests : IDisposable
 		Play.Frames(30);
 		Assert.True(player.distanceFlown > distance);
 	}
+
+	[Fact]
+	public void TheGameScreenOpensWithNoStageSet()
+	{
+		ScreenManager manager = Play.StartMenu(new Uri(System.IO.Path.Combine(Play.Site(), "index.html")).AbsoluteUri + "?language=en-us");
+		GameScreen game = (GameScreen)UnityEngine.Object.FindObjectOfType(typeof(GameScreen));
+		GameStages.currentStage = null;
+		manager.ActivateScreen(game);
+		Play.RunUntil(() => manager.currentScreen == game, Wait);
+		Play.Frames(2);
+		Assert.DoesNotContain(EngineLoop.log, l => l.Contains("NullReferenceException"));
+	}
 }
