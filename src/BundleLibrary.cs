@@ -62,10 +62,11 @@ public class BundleLibrary : MonoBehaviour
             handle.progress = download.progress * 0.5f;
             yield return null;
         }
-        // Throwing stops the coroutine, so the handle never reaches isDone and its waiters spin
-        // forever.
-        if (!string.IsNullOrEmpty(download.error)) { throw new System.Exception("Error downloading bundle " + fileName + ": " + download.error); }
+        // Throwing stops the coroutine, so the handle is marked done first (with no content) to
+        // release its waiters.
+        if (!string.IsNullOrEmpty(download.error)) { handle.progress = 1; throw new System.Exception("Error downloading bundle " + fileName + ": " + download.error); }
         handle.bundle = download.assetBundle;
+        download.Dispose();
 
         Application.backgroundLoadingPriority = ThreadPriority.Low;
         // The asset inside must share the bundle's file name.
@@ -78,6 +79,8 @@ public class BundleLibrary : MonoBehaviour
         // Set to 1 only after the request finishes, so isDone means content is ready.
         handle.progress = 1;
         handle.content = req.asset;
+        // Released to zero while loading: nobody holds the handle any more, so its bundle goes too.
+        if (handle.handleCount <= 0) { handle.Unload(); }
     }
     
     public void UnloadAll()

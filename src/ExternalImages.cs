@@ -199,10 +199,12 @@ public class ExternalImages : Initializer
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			Debug.LogError("EXTERNAL IMAGES: Error downloading image from: " + address + "\n" + www.error);
+			www.Dispose();
 			yield break;
 		}
 		
 		www.LoadImageIntoTexture(img);
+		www.Dispose();
 	}
 	
 	/// <summary>

@@ -43,11 +43,14 @@ public class GhostData : System.Collections.Hashtable
 			Hashtable h = ps[i] as Hashtable;
 			positions.Add(new PositionData(h));
 		}
+		
+		Add("time", time);
+		Add("game_data", GetGameData());
 	}
 	
 	/// <summary>
 	/// Expects "seed" decoded as a float box; an int or double box would make the cast throw. This
-	/// path leaves time at 0.
+	/// path leaves time at 0, and encodes it so.
 	/// </summary>
 	public GhostData (Hashtable ht)
 	{
@@ -64,6 +67,9 @@ public class GhostData : System.Collections.Hashtable
 			Hashtable h = ps[i] as Hashtable;
 			positions.Add(new PositionData(h));
 		}
+		
+		Add("time", time);
+		Add("game_data", GetGameData());
 	}
 
     public Hashtable GetGameData()

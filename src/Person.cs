@@ -84,6 +84,7 @@ public class Person
 		} else {
 			Debug.LogError (String.Format ("[PERSON] Error downloading picture for user '{0}' ({1}).", name, url));
 		}
+		www.Dispose ();
 	}
 
 	private static Texture2D CreatePictureHolder ()

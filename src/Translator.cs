@@ -86,7 +86,8 @@ public class Translator {
 
 	private IEnumerator _DownloadImages(string fileDir)
 	{
-		foreach(KeyValuePair<string, ImageHolder> entry in imageHolders) {
+		// A copy is walked, as GetTexture may add holders while a download is waited for.
+		foreach(KeyValuePair<string, ImageHolder> entry in imageHolders.ToList()) {
 			ImageHolder holder = entry.Value;
 			// Skips entries already downloaded or with no file name.
 			if(holder.texture != null || string.IsNullOrEmpty(holder.filename)) {
@@ -103,6 +104,7 @@ public class Translator {
 				Texture2D tex = GetTexture(entry.Key);
 				www.LoadImageIntoTexture(tex);
 			}
+			www.Dispose();
 		}
 	}
 

@@ -123,7 +123,7 @@ public class DataTests
 	// ---- BundleLibrary
 
 	[Fact]
-	public void ABundleLoadsTheAssetNamedLikeItAndTwoRequestsGetTheSameAsset()
+	public void ABundleLoadsTheAssetNamedLikeItAndTwoRequestsGetTheSameAssetAndAMissingOneEnds()
 	{
 		EngineLoop.Reset();
 		string dataPath = Application.dataPath;
@@ -141,6 +141,12 @@ public class DataTests
 			Play.RunUntil(() => first.isDone && second.isDone);
 			Assert.Same(rock, first.content);
 			Assert.Same(rock, second.content);
+
+			// A missing bundle ends its handle too, with no content.
+			BundleHandle missing;
+			library.LoadAsset("Gone", out missing);
+			Play.RunUntil(() => missing.isDone);
+			Assert.Null(missing.content);
 		}
 		finally
 		{
@@ -174,7 +180,7 @@ public class DataTests
 	public void GhostDataSurvivesAJsonRoundTrip()
 	{
 		GhostData ghost = Recorded();
-		GhostData back = new GhostData(ghost.toJSON());
+		GhostData back = new GhostData(new GhostData(ghost.toJSON()).toJSON());
 		Assert.Equal(1.25f, back.time);
 		Assert.Equal(5749, back.seed);
 		AssertSamePositions(ghost.positions, back.positions);
@@ -184,7 +190,7 @@ public class DataTests
 	public void GhostDataReadsTheDecodedTableTheServerSends()
 	{
 		GhostData ghost = Recorded();
-		GhostData back = new GhostData((Hashtable)JSON.JsonDecode(ghost.toJSON()));
+		GhostData back = new GhostData(new GhostData((Hashtable)JSON.JsonDecode(ghost.toJSON())).toJSON());
 		Assert.Equal(5749, back.seed);
 		AssertSamePositions(ghost.positions, back.positions);
 	}

@@ -28,7 +28,7 @@ namespace UnityEngine
 
 	// The request starts in the constructor and runs in the background; isDone turns true when it
 	// ends (yield return www waits for that).
-	public class WWW : IPendingOperation
+	public class WWW : IPendingOperation, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), UseCookies = true });
 
@@ -97,6 +97,9 @@ namespace UnityEngine
 		}
 
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+
+		// Releases the downloaded data; what was taken from it (a texture, the bundle) stays.
+		public void Dispose() { bytes = new byte[0]; bundle = null; }
 
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 	}
