@@ -155,8 +155,9 @@ public class ChallengersBar : InterfaceScreen
 				string prompt = Localization.Translate("error_retry").ToUpper();
          	    if(GUI.Button(Master2D.Rectangle("menu-challenges-view"), prompt, challengesTabLinkStyle.guiStyle))
          	    {
-         	        // Not stopped by name first, so a retry can run beside another load.
-         	        StartCoroutine(LoadChallenges());
+         	        // Started by name and stopped first, so a retry never runs beside another load.
+         	        StopCoroutine("LoadChallenges");
+         	        StartCoroutine("LoadChallenges");
                 }
 			}
 			break;

@@ -221,7 +221,7 @@ public class ResultScreen : InterfaceScreen {
 		if (SessionManager.currentChallenge != null) {
 			// Post is only shown in challenges; style reflects state, and clicks are gated by
 			// button subscription.
-			var enable = isChallengeButtonUnlocked && shareStatus != ShareStatus.BUSY && shareStatus != ShareStatus.SUCCESS;
+			var enable = SessionManager.lastSavedGame != null && shareStatus != ShareStatus.BUSY && shareStatus != ShareStatus.SUCCESS;
 			var postButtonStyle = enable ? bigButtonStyle.guiStyle : bigButtonDisabled.guiStyle;
 			GUI.Button(Master2D.Rectangle("results-post-to-facebook"), Localization.Translate("button_post_to_wall").ToUpper(), postButtonStyle);
 			if (buttonManager.WasClicked("results-post-to-facebook")){
@@ -330,7 +330,7 @@ public class ResultScreen : InterfaceScreen {
 			shareStatus = ShareStatus.ERROR;
 		}
 
-		var enable = isChallengeButtonUnlocked && shareStatus != ShareStatus.BUSY && shareStatus != ShareStatus.SUCCESS;
+		var enable = SessionManager.lastSavedGame != null && shareStatus != ShareStatus.BUSY && shareStatus != ShareStatus.SUCCESS;
 		if (enable) {
 			buttonManager.SubscribeButton(btn_post, false);
 		}
