@@ -98,16 +98,22 @@ public class Channel : MonoBehaviour {
 
     // Keep track of volume modifiers
     private Dictionary< Object, float >	volumeModifiers	= new Dictionary< Object, float > ();
+    // Keep track of each caller's running fade
+    private Dictionary< Object, IEnumerator >	fades	= new Dictionary< Object, IEnumerator > ();
 
 	/*
 	 *	"Fades" the entirety of a channel's volume from its current
 	 *	volume to a new volume over time via a coroutine.
 	 */
 	public Coroutine FadeVolume (Object caller, float toVolume, float duration) {
-		// Stopping by name cancels only fades started through the string overload, so a new fade
-		// replaces a running one instead of both writing the same modifier.
-		StopCoroutine ("_FadeVolume");
-		return StartCoroutine ("_FadeVolume", new FadeData (caller, toVolume, duration));
+		// A new fade replaces the same caller's running one instead of both writing its modifier;
+		// other callers' fades run on.
+		IEnumerator running;
+		if (fades.TryGetValue (caller, out running)) {
+			StopCoroutine (running);
+		}
+		fades[ caller ]	= _FadeVolume (new FadeData (caller, toVolume, duration));
+		return StartCoroutine (fades[ caller ]);
 	}
 
 	/*

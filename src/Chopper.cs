@@ -92,6 +92,10 @@ public class Chopper : MonoBehaviour
 	{
 		ResetChopper();
 		StopAllCoroutines();
+		// A cutscene stopped midway leaves its slow-down and camera blend; both are undone here.
+		TimeManager.RemoveTimeModifier(this);
+		traveller.GetComponent<CamSwitcher>().StopCoroutine("BlendToObjectImpl");
+		traveller.GetComponent<CamSwitcher>().UndoBlend();
 		GameEvents.instance.bossLeft.Invoke();
 	}
 	
@@ -110,8 +114,12 @@ public class Chopper : MonoBehaviour
 	private void ShowChopper()
 	{
 		ResetChopper();
-		// Stops any running approach or barrage so a new signal restarts the sequence cleanly.
+		// Stops any running approach, barrage or cutscene so a new signal restarts the sequence
+		// cleanly; the cutscene's slow-down and camera blend are undone.
 		StopAllCoroutines();
+		TimeManager.RemoveTimeModifier(this);
+		traveller.GetComponent<CamSwitcher>().StopCoroutine("BlendToObjectImpl");
+		traveller.GetComponent<CamSwitcher>().UndoBlend();
 		
 		transform.LookAt(traveller.transform);
 		// InitializePosition overwrites this rotation with a LookAt, so the tilt does not survive.

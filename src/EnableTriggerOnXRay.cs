@@ -37,6 +37,8 @@ public class EnableTriggerOnXRay : MonoBehaviour
         GameEvents.instance.XRayActivated.Subscribe(OnXRayActivated);
         GameEvents.instance.XRayDeactivated.Subscribe(OnXRayDeactivated);
 
+        // Woken while x-ray already runs, it checks each frame as if it had seen the event.
+        xRayBusy = xRayMode.xraying;
         CheckActivation();
     }
 

@@ -59,10 +59,8 @@ public class HeatVision : SpecialPower {
 		GameObject cameraSystemOb = GameObject.FindWithTag("CameraSystem");
 		edgeDetect = cameraSystemOb.GetComponentInChildren<EdgeDetectCombine>();
 		
-		if(edgeDetect == null)
-			return;
-		
-		edgeDetect.enabled = false;
+		if(edgeDetect != null)
+			edgeDetect.enabled = false;
 		
 		cameraEffects = cameraSystemOb.GetComponentInChildren<HeatVisionCameraEffects>();
 		cameraEffects.DisableHeatVision();
@@ -216,9 +214,9 @@ public class HeatVision : SpecialPower {
 					}
 				}
 				
-				// Targets in the band that are behind the cone are dropped from the list and need
-				// to Subscribe again to be considered.
-				if (currentDot < minimumDot || deltaMag < lightMin)
+				// Targets in the band that are behind the player are dropped from the list for good,
+				// since targets subscribe only once.
+				if (currentDot < 0 || deltaMag < lightMin)
 					targets.RemoveAt(i);
 			}
 		}

@@ -39,15 +39,15 @@ public class Missile : Projectile
 				// degrees per second.
 				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,0.0174532925f * maxRotation*Time.deltaTime,0);
 			}
-		}
-		// Runs even when target is null, so Move needs a target to be assigned.
-		heading = target.position - trans.position;
+			// Without a target (none assigned, or it is gone) the missile flies straight on.
+			heading = target.position - trans.position;
 
-		//If facing away from target, detonate.
-		if (Vector3.Dot(target.forward, heading.normalized) >= 0)
-		{
-			GameObject.Instantiate(missileExplodeFX, this.trans.position, this.trans.rotation);
-			Impact();
+			//If facing away from target, detonate.
+			if (Vector3.Dot(target.forward, heading.normalized) >= 0)
+			{
+				GameObject.Instantiate(missileExplodeFX, this.trans.position, this.trans.rotation);
+				Impact();
+			}
 		}
 		
 		base.Move();

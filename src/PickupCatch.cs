@@ -56,7 +56,6 @@ public class PickupCatch : MonoBehaviour
 			return;
 	
         this.picker = picker;
-        caught = true;
 
         followTransform = picker.GetComponentInChildren<PickupTarget>().target;
 
@@ -66,9 +65,10 @@ public class PickupCatch : MonoBehaviour
         float dot = Vector3.Dot(followDir, myDir);
 
         // Only pickups within 60 degrees of the target's forward are caught; a dot of 0.5 is cos
-        // 60. Otherwise caught stays true and the pickup can never be taken.
+        // 60. Otherwise it stays free, to be taken on a later touch.
         if (dot >= 0.5f)
         {
+            caught = true;
             StartCoroutine("HomeIn");
         }
 	}

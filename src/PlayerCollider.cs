@@ -95,6 +95,8 @@ public class PlayerCollider : MonoBehaviour {
                 break;
 
             case "Steel":
+                // Counted like the other obstacles, since leaving it falls to the default exit.
+                _inTriggerAmount++;
                 OnTravellerHit(c.tag);
                 effectSpawner.SpawnSteelImpact(c.transform);
                 break;

@@ -35,9 +35,11 @@ public class ReplaceWithBrokenPrefabOnTriggerEnter : MonoBehaviour {
 	}
 	
 	void OnTriggerEnter(Collider c){
-		// Only layers set in msk break the prop.
-		if((msk.value & (1 << c.gameObject.layer)) > 0){
+		// Only layers set in msk break the prop, and only once: a later entry spawns no other
+		// broken copy.
+		if(enabled && (msk.value & (1 << c.gameObject.layer)) > 0){
             BreakAndHide(c.transform);
+            enabled = false;
 		}
 	}
 }

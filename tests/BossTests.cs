@@ -1,5 +1,6 @@
-// Bosses, camera, audio channel and heat vision, through the real classes and the engine stand-in's frame loop.
+// Bosses, camera, audio channel, heat vision, x-ray and breakable props, through the real classes and the engine stand-in's frame loop.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,7 +39,7 @@ public class BossTests : IDisposable
 	static float Angle(Vector3 a, Vector3 b) { return Vector3.Angle(a, b); }
 
 	[Fact]
-	public void MissileLeadsTheTargetAndMeetsIt()
+	public void MissileLeadsTheTargetAndMeetsItAndWithoutATargetFliesStraightOn()
 	{
 		GameObject player = null, prefab = null;
 		EngineLoop.BuildScene(() => {
@@ -72,6 +73,11 @@ public class BossTests : IDisposable
 
 		for (int i = 0; i < 300 && distanceAtImpact < 0f; i++) Play.Frames(1);
 		Assert.InRange(distanceAtImpact, 0f, 8f);
+
+		// Launched with no target assigned (as a dropship launches its shots), it flies straight on.
+		Transform lone = ((GameObject)UnityEngine.Object.Instantiate(prefab, start, Quaternion.identity)).transform;
+		Play.Frames(10);
+		Assert.InRange(lone.position.z - start.z, 20f, 40f);
 	}
 
 	[Fact]
@@ -109,6 +115,24 @@ public class BossTests : IDisposable
 		for (int i = 0; i < 240 && !hit; i++) Play.Frames(1);
 		Assert.True(hit);
 		Assert.True(Time.time < 4f);
+	}
+
+	[Fact]
+	public void FinishingDuringTheChopperCutsceneLeavesFullSpeedAndNoZoom()
+	{
+		EngineLoop.BuildScene(Scenes.LevelCity);
+		CityIntroCutscenePhase intro = (CityIntroCutscenePhase)UnityEngine.Object.FindObjectOfType(typeof(CityIntroCutscenePhase));
+		Play.RunUntil(() => intro.running, 20);
+		Play.Press(KeyCode.Space);
+		Play.RunUntil(() => PlayerSpawner.Instance.instance != null && PlayerSpawner.Instance.instance.forward_speed == RoadTraveller.DEFAULT_SPEED, 20);
+		GameEvents.instance.signalChopperForwards.Invoke(PlayerSpawner.Instance.instance.currentSegment);
+		Play.RunUntil(() => Time.timeScale < 0.1f, 20);
+		Play.Frames(30);
+		GameEvents.instance.playerFinished.Invoke();
+		Play.Frames(60);
+		Assert.Equal(1f, Time.timeScale);
+		CameraControl cameras = Hierarchy.GetComponentWithTag<CameraControl>("CameraSystem");
+		Assert.DoesNotContain(cameras.layers, l => (l.layerNumber == 2000 || l.layerNumber == 2001) && l.weight > 0f);
 	}
 
 	static CameraFlyBehindPlayerAfterTheLatterHasFinished Shot(GameObject on, Vector3 position)
@@ -178,6 +202,61 @@ public class BossTests : IDisposable
 		Play.Frames(31);
 		Assert.Equal(0f, channel.GetVolume());
 		Assert.Equal(0f, heard);
+
+		// Two callers' fades run side by side, each to its own volume.
+		channel.RemoveVolumeModifier(mute);
+		channel.FadeVolume(duck, 0.5f, 1f);
+		Play.Frames(10);
+		channel.FadeVolume(mute, 0.8f, 0.5f);
+		Play.Frames(70);
+		channel.RemoveVolumeModifier(mute);
+		Assert.Equal(0.5f, channel.GetVolume());
+	}
+
+	[Fact]
+	public void ABreakableTowerBreaksOnceThoughEnteredAgain()
+	{
+		GameObject body = null;
+		EngineLoop.BuildScene(() => {
+			GameObject broken = new GameObject("TowerBroken");
+			broken.AddComponent<Destruction>();
+			EngineLoop.Prefab(broken);
+			GameObject breakable = new GameObject("Breakable");
+			breakable.transform.parent = new GameObject("Tower").transform;
+			breakable.AddComponent<BoxCollider>().isTrigger = true;
+			ReplaceWithBrokenPrefabOnTriggerEnter r = breakable.AddComponent<ReplaceWithBrokenPrefabOnTriggerEnter>();
+			r.replacement = broken;
+			r.msk = 1 << 8;
+			body = new GameObject("Body");
+			body.layer = 8;
+			body.AddComponent<BoxCollider>();
+		});
+		for (int i = 0; i < 2; i++)
+		{
+			body.transform.position = Vector3.zero;
+			Play.Frames(3);
+			body.transform.position = new Vector3(0f, 0f, 50f);
+			Play.Frames(3);
+		}
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Destruction)));
+	}
+
+	[Fact]
+	public void AHiddenPickupMadeWhileXRayRunsIsRevealedWhenThePlayerComesNear()
+	{
+		EngineLoop.BuildScene(Scenes.LevelDebug);
+		Play.RunUntil(() => PlayerSpawner.Instance.instance != null, 20);
+		RoadTraveller player = PlayerSpawner.Instance.instance;
+		bool on = false;
+		GameEvents.instance.XRayActivated.Subscribe(() => on = true);
+		Assert.True(player.xray.Use());
+		Play.RunUntil(() => on, 5);
+		GameObject prefab = Hierarchy.GetComponentWithTag<SegmentPool>().areas[0].prefabs
+			.SelectMany(p => p.GetComponentsInChildren<SpawnOnStart>()).First(s => s.prefabToSpawn.GetComponent<EnableTriggerOnXRay>() != null).prefabToSpawn;
+		GameObject hidden = (GameObject)UnityEngine.Object.Instantiate(prefab, player.position + player.transform.forward * 700f, Quaternion.identity);
+		Assert.False(hidden.collider.enabled);
+		Play.Frames(90);
+		Assert.True(hidden.collider.enabled);
 	}
 
 	static HeatVisionTarget Prop(string name, Vector3 position, Texture2D black, Texture2D selected)
@@ -196,13 +275,19 @@ public class BossTests : IDisposable
 	{
 		Texture2D black = new Texture2D(1, 1), selected = new Texture2D(1, 1);
 		GameObject player = null;
+		HeatVision hv = null;
 		HeatVisionTarget ahead = null, aside = null, far = null;
 		EngineLoop.BuildScene(() => {
-			new GameObject("CameraSystem").tag = "CameraSystem";
+			// A camera system with the heat vision effects but no edge detection.
+			GameObject system = new GameObject("CameraSystem");
+			system.tag = "CameraSystem";
+			system.AddComponent<HeatVisionCameraEffects>().heatVisionVignette = system.AddComponent<MappedVignetting>();
+			new GameObject("Main").AddComponent<Camera>().tag = "MainCamera";
 			player = new GameObject("Player");
 			player.tag = "Player";
-			HeatVision hv = player.AddComponent<HeatVision>();
+			hv = player.AddComponent<HeatVision>();
 			hv.origin = player.transform;
+			hv.effectIn = Sound();
 			ahead = Prop("ahead", new Vector3(20f, 0f, 200f), black, selected);
 			aside = Prop("aside", new Vector3(200f, 0f, 120f), black, selected);
 			far = Prop("far", new Vector3(0f, 0f, 450f), black, selected);
@@ -212,9 +297,16 @@ public class BossTests : IDisposable
 		Assert.Null(aside.renderer.material.GetTexture("_OutlineColorCode"));
 		Assert.Null(far.renderer.material.GetTexture("_OutlineColorCode"));
 
-		// Turned away: the target leaves the cone and is let go.
-		player.transform.forward = new Vector3(-1f, 0f, 0f);
+		// Turned away: the target leaves the cone and is let go; turned back, it is picked again.
+		player.transform.forward = new Vector3(-1f, 0f, 1f);
 		Play.Frames(1);
 		Assert.Same(black, ahead.renderer.material.GetTexture("_OutlineColorCode"));
+		player.transform.forward = Vector3.forward;
+		Play.Frames(1);
+		Assert.Same(selected, ahead.renderer.material.GetTexture("_OutlineColorCode"));
+
+		Assert.True(hv.Activate());
+		Play.Frames(20);
+		Assert.True(hv.canFire);
 	}
 }

@@ -206,6 +206,19 @@ public class RaceTests : IDisposable
 	}
 
 	[Fact]
+	public void APickupTouchedFromBehindStaysAndIsCaughtWhenFlownThroughLater()
+	{
+		RoadTraveller player = StartLevel();
+		Play.Frames(10);
+		GameObject energy = PickupAhead(player, typeof(PickupEffect_Energy));
+		for (int i = 0; i < 3; i++) { energy.transform.position = player.transform.position - player.transform.forward * 3f; Play.Frames(1); }
+		Assert.True(energy != null);
+		energy.transform.position = player.transform.position + player.transform.forward * 20f;
+		Play.Frames(30);
+		Assert.True(energy == null);
+	}
+
+	[Fact]
 	public void TheCityIntroPlaysAndHandsOverToTheRaceAndASkipInTheTakeOffSlowDownLeavesFullSpeed()
 	{
 		EngineLoop.BuildScene(Scenes.LevelCity);
