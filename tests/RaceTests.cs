@@ -170,6 +170,7 @@ public class RaceTests : IDisposable
 		Play.Frames(60);
 		Assert.Equal(1, finished);
 		Assert.True(player.raceDone);
+		Assert.Contains(GUI.drawn, d => d.image == "_txtrWin");	// the RaceResult badge, with no ghost to beat
 		Assert.True(TravelData.LAST_TRAVEL_TIME_IN_MS > 500);
 		Play.Frames(240);
 		Assert.Equal(1, finished);
