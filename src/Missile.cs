@@ -24,6 +24,7 @@ public class Missile : Projectile
 	protected override void Move()
 	{
 		Vector3 heading = Vector3.zero;
+		// Without a target (none assigned, or it is gone) the missile flies straight on.
 		if (target != null)
 		{
 			if (lockedOn)
@@ -39,7 +40,6 @@ public class Missile : Projectile
 				// degrees per second.
 				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,0.0174532925f * maxRotation*Time.deltaTime,0);
 			}
-			// Without a target (none assigned, or it is gone) the missile flies straight on.
 			heading = target.position - trans.position;
 
 			//If facing away from target, detonate.
