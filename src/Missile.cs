@@ -24,6 +24,7 @@ public class Missile : Projectile
 	protected override void Move()
 	{
 		Vector3 heading = Vector3.zero;
+		// Without a target (none assigned, or it is gone) the missile flies straight on.
 		if (target != null)
 		{
 			if (lockedOn)
@@ -39,15 +40,14 @@ public class Missile : Projectile
 				// degrees per second.
 				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,0.0174532925f * maxRotation*Time.deltaTime,0);
 			}
-		}
-		// Runs even when target is null, so Move needs a target to be assigned.
-		heading = target.position - trans.position;
+			heading = target.position - trans.position;
 
-		//If facing away from target, detonate.
-		if (Vector3.Dot(target.forward, heading.normalized) >= 0)
-		{
-			GameObject.Instantiate(missileExplodeFX, this.trans.position, this.trans.rotation);
-			Impact();
+			//If facing away from target, detonate.
+			if (Vector3.Dot(target.forward, heading.normalized) >= 0)
+			{
+				GameObject.Instantiate(missileExplodeFX, this.trans.position, this.trans.rotation);
+				Impact();
+			}
 		}
 		
 		base.Move();

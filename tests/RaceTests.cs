@@ -170,6 +170,7 @@ public class RaceTests : IDisposable
 		Play.Frames(60);
 		Assert.Equal(1, finished);
 		Assert.True(player.raceDone);
+		Assert.Contains(GUI.drawn, d => d.image == "_txtrWin");	// the RaceResult badge, with no ghost to beat
 		Assert.True(TravelData.LAST_TRAVEL_TIME_IN_MS > 500);
 		Play.Frames(240);
 		Assert.Equal(1, finished);
@@ -203,6 +204,19 @@ public class RaceTests : IDisposable
 		Assert.True(shield == null);
 		Assert.True(player.shieldControl.shieldActive);
 		Assert.Equal(Segment.Type.Start, player.currentSegment.type);
+	}
+
+	[Fact]
+	public void APickupTouchedFromBehindStaysAndIsCaughtWhenFlownThroughLater()
+	{
+		RoadTraveller player = StartLevel();
+		Play.Frames(10);
+		GameObject energy = PickupAhead(player, typeof(PickupEffect_Energy));
+		for (int i = 0; i < 3; i++) { energy.transform.position = player.transform.position - player.transform.forward * 3f; Play.Frames(1); }
+		Assert.True(energy != null);
+		energy.transform.position = player.transform.position + player.transform.forward * 20f;
+		Play.Frames(30);
+		Assert.True(energy == null);
 	}
 
 	[Fact]
