@@ -265,11 +265,12 @@ public class CameraControl : MonoBehaviour {
 			}
 		}
 
-		// Blend with the camera's own state where the layer weights don't add up to one
-		dstPos			= Vector3.Lerp (dstPos, posSum, weightSum);
-		dstFwd			= Vector3.Lerp (dstFwd, fwdSum, weightSum);
-		dstUp			= Vector3.Lerp (dstUp, upSum, weightSum);
-		dstFov			= Mathf.Lerp (dstFov, fovSum, weightSum);
+		// Blend with the camera's own state where the layer weights don't add up to one; the sums
+		// are already weighted, so the camera's own state fills the rest
+		dstPos			= dstPos * (1 - weightSum) + posSum;
+		dstFwd			= dstFwd * (1 - weightSum) + fwdSum;
+		dstUp			= dstUp * (1 - weightSum) + upSum;
+		dstFov			= dstFov * (1 - weightSum) + fovSum;
 
 		Vector3 offset		= Vector3.zero;
 		float	roll		= 0f;

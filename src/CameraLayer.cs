@@ -12,6 +12,8 @@ public class CameraLayer
 	private	float				crossfadeFrac;
 	private	MonoBehaviour		coroutineRunner;
 	public	bool				fading;
+	// Counts hard cuts, so a fade that a cut interrupts stops instead of undoing the cut.
+	private	int					cuts;
 
 	public CameraLayer (MonoBehaviour	runner,
 						int				number)
@@ -65,6 +67,7 @@ public class CameraLayer
 			c.StartMoving ();
 		}
 
+		cuts++;
 		ForceTo (c);
 
 		// Always null, so a caller can treat both cuts and crossfades as a Coroutine to yield on.
@@ -93,6 +96,7 @@ public class CameraLayer
 		crossFadeScript		= c;
 		
 		var timer			= new Timer (duration, useTimeScale);
+		var cut				= cuts;
 		
 		while (timer) {
 			float easedValue = timer.progress; 
@@ -115,6 +119,11 @@ public class CameraLayer
 			}
 			crossfadeFrac = easedValue;
 			yield return null;
+
+			// A hard cut during the fade has already set the layer.
+			if (cut != cuts) {
+				yield break;
+			}
 		}
 		
 		// Cleared first so ForceTo does not stop the script that is about to become current.
@@ -128,10 +137,15 @@ public class CameraLayer
 		var from	= weight;
 		var to		= w;
 		var t		= new Timer (duration, useTimeScale);
+		var cut		= cuts;
 
 		while (t) {
 			weight = Mathf.Lerp (from, to, t.progress);
 			yield return null;
+
+			if (cut != cuts) {
+				yield break;
+			}
 		}
 
 		weight		= w;

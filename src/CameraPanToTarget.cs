@@ -36,14 +36,14 @@ public class CameraPanToTarget : TargetedCameraScript
     public override void OnStartMoving()
     {
         // Override transforms move the origin and destination objects themselves, so the change
-        // stays after the shot.
+        // stays after the shot; with no destination the end override has nothing to move.
         if (overrideStartPos != null)
         {
             origin.position = overrideStartPos.position;
             origin.rotation = overrideStartPos.rotation;
         }
 
-        if (overrideEndPos != null)
+        if (overrideEndPos != null && destination != null)
         {
             destination.position = overrideEndPos.position;
             destination.rotation = overrideEndPos.rotation;

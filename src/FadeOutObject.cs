@@ -31,6 +31,8 @@ public static class FadeOutObject
 	private static IEnumerator Fade(Renderer renderer, float fadeTime, bool useOriginalAlpa)
 	{
 		Material[] mats = renderer.materials;
+		// Each material's alpha before the fade, read once so the fade does not compound.
+		float[] alphas = System.Array.ConvertAll(mats, m => m.GetColor().a);
 		var t = new Timer(fadeTime);
 		// Stops when the timer ends or the renderer is destroyed mid-fade.
 		while(t && renderer != null)
@@ -39,13 +41,12 @@ public static class FadeOutObject
 			{
 				float originalAlpha;
 				if(useOriginalAlpa)
-					originalAlpha = mat.GetColor().a;
+					originalAlpha = alphas[System.Array.IndexOf(mats, mat)];
 				else
 					originalAlpha = 1.0f;
 
-				// The RGB comes from the first material only, so every material takes that colour
-				// while fading.
-				Color c = renderer.material.GetColor();
+				// Each material keeps its own RGB while fading.
+				Color c = mat.GetColor();
 				float a = Mathf.Lerp(originalAlpha, 0.0f, t.progress);
 				mat.color = new Color(c.r, c.g, c.b, a);
 			}

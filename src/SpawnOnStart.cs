@@ -7,8 +7,8 @@ public class SpawnOnStart : MonoBehaviour
 
     void Start()
     {
-        // Quaternion.Euler is fed the forward vector as angles in degrees, not a facing direction.
-        GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, transform.position, Quaternion.Euler( transform.forward));
+        // The spawned object faces the spawner's forward.
+        GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, transform.position, Quaternion.LookRotation( transform.forward));
         if (parentToMyParent && transform.parent != null)
         {
             go.transform.parent = transform.parent;

@@ -1,4 +1,4 @@
-// Bosses, camera, audio channel and heat vision, through the real classes and the engine stand-in's frame loop.
+// Bosses, camera, audio channel, heat vision, spawners and fades, through the real classes and the engine stand-in's frame loop.
 using System;
 using UnityEngine;
 using Xunit;
@@ -151,6 +151,28 @@ public class BossTests : IDisposable
 		Play.Frames(1);
 		Assert.True((cam.position - new Vector3(0f, 50f, 0f)).magnitude < 0.01f);
 		Assert.False(b.playing);
+
+		// A cut ends a crossfade under way; a layer fading out leaves the camera in place, and a cut ends that fade too.
+		control.CrossFade(a, 1f);
+		Play.Frames(30);
+		control.HardCut(b);
+		Play.Frames(40);
+		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
+		control.CrossFade(null, 1f);
+		Play.Frames(30);
+		Assert.True((cam.position - new Vector3(100f, 0f, 0f)).magnitude < 0.01f);
+		control.HardCut(c);
+		Play.Frames(40);
+		Assert.True(c.playing);
+
+		// A pan with an end override and no destination holds its origin.
+		CameraPanToTarget pan = new GameObject("Pan").AddComponent<CameraPanToTarget>();
+		pan.origin = new GameObject("From").transform;
+		pan.origin.position = new Vector3(5f, 0f, 0f);
+		pan.overrideEndPos = new GameObject("To").transform;
+		control.HardCut(pan);
+		Play.Frames(2);
+		Assert.True((cam.position - new Vector3(5f, 0f, 0f)).magnitude < 0.01f);
 	}
 
 	[Fact]
@@ -216,5 +238,26 @@ public class BossTests : IDisposable
 		player.transform.forward = new Vector3(-1f, 0f, 0f);
 		Play.Frames(1);
 		Assert.Same(black, ahead.renderer.material.GetTexture("_OutlineColorCode"));
+	}
+
+	[Fact]
+	public void ASpawnerFacesItsForwardAndAFadeKeepingAlphaTakesItsWholeTime()
+	{
+		GameObject prefab = new GameObject("HiddenPickup");
+		EngineLoop.Prefab(prefab);
+		EngineLoop.BuildScene(() => {
+			SpawnOnStart spawner = new GameObject("Spawner").AddComponent<SpawnOnStart>();
+			spawner.transform.forward = Vector3.right;
+			spawner.prefabToSpawn = prefab;
+		});
+		Play.Frames(1);
+		Assert.True(Angle(Vector3.right, GameObject.Find("HiddenPickup(Clone)").transform.forward) < 0.1f);
+
+		MeshRenderer r = new GameObject("Prop").AddComponent<MeshRenderer>();
+		r.materials = new[] { new Material(Shader.Find("Diffuse")) { color = new Color(1f, 0f, 0f, 0.8f) }, new Material(Shader.Find("Diffuse")) { color = Color.blue } };
+		FadeOutObject.DoFadeAlpha(r, 1f);
+		Play.Frames(30);
+		Assert.InRange(r.materials[0].color.a, 0.35f, 0.45f);
+		Assert.Equal(1f, r.materials[1].color.b);
 	}
 }
