@@ -94,9 +94,9 @@ public class Aspect
 
             case AspectType.scaleSmart:
                 var newAspect = newContext.width / newContext.height;
-                // A narrower new screen is fitted by height and a wider or equal one by width, so
-                // the rect keeps its aspect either way.
-                if (newAspect < oldOriginalAspect)
+                // A wider new screen than the old one is fitted by height and a narrower or equal
+                // one by width, so the rect keeps its aspect and stays inside either way.
+                if (newAspect > oldContext.width / oldContext.height)
                 {
                     scale.y = Mathf.Pow(1.0f + aspect.scalePercentage, Mathf.Log(newContext.height / oldContext.height, 2.0f)) * (scaleWithDPI ? aspect.dpiFactor : 1f);
                     scale.x = oldPixelRect.height * scale.y * oldOriginalAspect / oldPixelRect.width;

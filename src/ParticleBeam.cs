@@ -59,7 +59,7 @@ public class ParticleBeam : MonoBehaviour {
 		line.SetPosition(1, aimAt);
 	}
 	void Start() {
-		StartCoroutine("FadeOut", fadeoutAfterTime);
+		StartCoroutine("FadeOut");
 	}
 
 

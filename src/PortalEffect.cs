@@ -136,6 +136,13 @@ public class PortalEffect : MonoBehaviour
 
 	void OnRenderImage(RenderTexture source, RenderTexture destination)
 	{
+        // With no subscribed portals the scene goes to destination unchanged.
+        if (portalGeos.Count == 0)
+        {
+            Graphics.Blit(source, destination);
+            return;
+        }
+
         portalCam.cullingMask = mask;
 		// Renders into a full-screen temporary; this helper camera only produces the mask.
 		portalCam.targetTexture = RenderTexture.GetTemporary (Screen.width, Screen.height);
@@ -143,7 +150,6 @@ public class PortalEffect : MonoBehaviour
 		RenderTexture temp  = RenderTexture.GetTemporary (Screen.width, Screen.height);
 		RenderTexture temp2 = RenderTexture.GetTemporary (Screen.width, Screen.height);
 
-        // With no subscribed portals nothing is written to destination.
         for (int i = 0; i < portalGeos.Count; i++)
 		{
             Camera camera = portalGeos[i].camera;

@@ -81,8 +81,8 @@ public class RaceProgressGUI : MonoBehaviour {
         // Time is converted to whole milliseconds before formatting; 12.3456 becomes 12346.
         TextUtils.LabelWithOverlay(Master2D.Rectangle("ghosthud-time"), ResultScreen.FormatedGameTime(Mathf.RoundToInt(TravelData.TRAVEL_TIME * 1000f)), fontStyle.guiStyle, steelFont);
 
-		// A new material copy is made on every OnGUI call.
-		_progressRaceMat = new Material(progressRaceMat);
+		// The material copy is made once and kept for the later calls.
+		if (_progressRaceMat == null) _progressRaceMat = new Material(progressRaceMat);
 		_progressBackRect = Master2D.Rectangle(_RACE_PROGRESS);
 		_progressBarRect = Master2D.Rectangle(_RACE_BAR);
 		_progressBitRect = Master2D.Rectangle(_RACE_BIT);
