@@ -36,17 +36,17 @@ public class AdjustParticleValuesOverTime : MonoBehaviour
 			// speed
 			float sp = Mathf.Lerp(startSpeed, endSpeed, t.progress);
 			float spv = Random.Range(0,speedVariance);
-			sys.startSpeed = sp - spv/2 + spv;
+			sys.startSpeed = sp - speedVariance/2 + spv;
 			
 			// size
 			float sz = Mathf.Lerp(startSize, endSize, t.progress);
 			float szv = Random.Range(0,sizeVariance);
-			sys.startSize = sz - szv/2 + szv;
+			sys.startSize = sz - sizeVariance/2 + szv;
 			
 			// life
 			float sl = Mathf.Lerp(startLife, endLife, t.progress);
 			float slv = Random.Range(0,lifeVariance);
-			sys.startLifetime = sl - slv/2 + slv;
+			sys.startLifetime = sl - lifeVariance/2 + slv;
 
 			// emission rate
 			sys.emissionRate = Mathf.Lerp(startEmission, endEmission, t.progress);

@@ -30,6 +30,10 @@ public class BoostBar : MonoBehaviour {
 		_boostMat = new Material(boostMat);
 	}
 
+	void OnDestroy () {
+		Destroy(_boostMat);
+	}
+
 	void Update () {
 		if (!_player) _player = playerSpawner.instance;
 		if (_player) {

@@ -45,8 +45,7 @@ public class BoostShaker : AdditiveCameraScript
 	}
 
 	public override void GetPositionOffset (ref Vector3 offset, Vector3 fwd, Vector3 up, ref float roll, ref float pitch, ref float yaw) {
-		// Overwrites the pitch, so a shake from an earlier script in the list is lost unless this
-		// one comes first.
-		pitch	= shakeMagnitude;
+		// Adds to the pitch, so shakes from the other additive scripts combine with this one.
+		pitch	= pitch + shakeMagnitude;
 	}
 }

@@ -42,6 +42,8 @@ public class EdgeDetectMeshLines : MonoBehaviour
 			// buffer matching the current screen divided by PIET.
 			if(_edgeDetectResult == null || _edgeDetectResult.width != Screen.width / PIET || _edgeDetectResult.height != Screen.height / PIET)
 			{
+				if(_edgeDetectResult != null)
+					DestroyImmediate(_edgeDetectResult);
 				_edgeDetectResult = new RenderTexture(Screen.width / PIET, Screen.height / PIET, 0);
 				_edgeDetectResult.hideFlags = HideFlags.HideAndDontSave;
 			}
@@ -59,6 +61,8 @@ public class EdgeDetectMeshLines : MonoBehaviour
 				return null;
 			if(_glowResult == null || _glowResult.width != Screen.width / PIET || _glowResult.height != Screen.height / PIET)
 			{
+				if(_glowResult != null)
+					DestroyImmediate(_glowResult);
 				_glowResult = new RenderTexture(Screen.width / PIET, Screen.height / PIET, 0);
 				_glowResult.hideFlags = HideFlags.HideAndDontSave;
 			}

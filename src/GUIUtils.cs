@@ -18,7 +18,7 @@ public static class GUIUtils {
 		// Background alpha is multiplied by the current GUI alpha, so fades still apply.
 		GUI.color = new Color(background.r, background.g, background.b, storedColor.a * background.a);
 		GUI.DrawTexture(r, Imaging.blankTexture);
-		GUI.color = new Color(foreground.r, foreground.g, foreground.b, GUI.color.a * foreground.a);
+		GUI.color = new Color(foreground.r, foreground.g, foreground.b, storedColor.a * foreground.a);
 
         Rect bar;
         if (direction == Direction.Horizontal) {
