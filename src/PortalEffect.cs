@@ -101,6 +101,7 @@ public class PortalEffect : MonoBehaviour
         var portal = new GameObject("Portal Helper Camera");
         portal.transform.parent = this.transform;
         portalCam = portal.AddComponent<Camera>();
+        portalCam.enabled = false; // rendered by hand into a temporary, never on its own
         portalCam.backgroundColor = Color.clear;
         portalCam.clearFlags = CameraClearFlags.SolidColor;
 
@@ -166,13 +167,14 @@ public class PortalEffect : MonoBehaviour
 			// The mask's alpha picks where the connected camera's image replaces the scene in the
 			// blend.
 			addMaterial.SetTexture("_MaskTex", portalCam.targetTexture);
+            RenderTexture oldTarget = camera.targetTexture;
             camera.targetTexture  = RenderTexture.GetTemporary (Screen.width, Screen.height);
             camera.Render();
 			addMaterial.SetTexture("_BlendTex", camera.targetTexture);
 			Graphics.Blit(GetBuffer(source, temp, temp2, destination, i, portalGeos.Count), GetBuffer(source, temp, temp2, destination, i+1, portalGeos.Count), addMaterial);
-			// The connected camera keeps a reference to the released texture as its target after
-			// this loop.
+			// The connected camera gets its own target back once the temporary is released.
 			RenderTexture.ReleaseTemporary (camera.targetTexture);
+			camera.targetTexture = oldTarget;
 
 			go.layer = oldLayer;
 		}

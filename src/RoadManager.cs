@@ -115,8 +115,11 @@ public class RoadManager : MonoBehaviour {
 		if (mustSelectEnd) {
 			selected = pool.GetSegment(Segment.Type.End);
 			pool.isAllowedToMoveToAnotherArea = false;
-		    // A null End segment is only logged; the lines below then throw on it.
-		    if (selected == null) Debug.Log("No END segment found from Segment " + to.name);
+		    // With no End segment in the area, the road goes on with an ordinary connected one.
+		    if (selected == null) {
+		    	Debug.Log("No END segment found from Segment " + to.name);
+		    	selected = pool.GetSegment(to.connectedTypes);
+		    }
 		} else {
 			selected = pool.GetSegment(to.connectedTypes);			
 		}

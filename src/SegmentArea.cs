@@ -58,8 +58,8 @@ public class SegmentArea
 
     public Segment GetSegment(Segment.Type type)
     {
-        // Throws KeyNotFoundException when no prefab has this type.
-        return InstantiateSeg(FindSegment(segments[type]));
+        // Null when no prefab has this type.
+        return segments.ContainsKey(type) ? InstantiateSeg(FindSegment(segments[type])) : null;
     }
 
     IEnumerable<Segment> FindSegments(IEnumerable<Segment.Type> types)

@@ -8,6 +8,7 @@ public class ShieldControl : MonoBehaviour
 	public GameObject shieldOb;	//the shield itself
 	public Renderer[] shieldRenderers;	//shield renderers including children
 	public bool shieldActive { get; private set; }	//is it currently being used
+	private IEnumerator fadeOut;	//the running fade-out, if any
 	
 	void Start()
 	{
@@ -16,14 +17,18 @@ public class ShieldControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Calling again while active restarts the full duration without replaying the fade-in.
+	/// Calling again while active restarts the full duration; the fade-in replays only when the
+	/// shield was fading out.
 	/// </summary>
 	public void EnableShield()
 	{
 		if(shieldActive)
 			StopCoroutine ("DoShield");
+		if (fadeOut != null)
+			StopCoroutine (fadeOut);
 		
-		if (!shieldActive) {
+		if (!shieldActive || fadeOut != null) {
+			fadeOut = null;
 			DoShieldFX ();
 			StartCoroutine (FadeShieldFX (true, 0.5f));
 		}
@@ -41,7 +46,8 @@ public class ShieldControl : MonoBehaviour
 		for (var t = new Timer(SHIELD_DURATION); t; )
 			yield return null;
 
-		yield return StartCoroutine (FadeShieldFX (false, 0.5f));
+		yield return StartCoroutine (fadeOut = FadeShieldFX (false, 0.5f));
+		fadeOut = null;
 		StopShieldFX ();
 		shieldActive = false;
 	}
