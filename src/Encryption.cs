@@ -1,14 +1,15 @@
 using System.Security.Cryptography;
 
 /// <summary>
-/// Hashes bytes with the chosen algorithm; the hash objects are created on first use and reused.
+/// Hashes bytes with the chosen algorithm; the hash objects are created on first use and reused,
+/// one per thread, as a hash object can't be shared between threads (the server stand-in signs on its own).
 /// </summary>
 public static class Encryption
 {
 	public enum Type { MD5, SHA256 }
 
-	private static SHA256 sha = null;
-	private static MD5 md5 = null;
+	[System.ThreadStatic] private static SHA256 sha;
+	[System.ThreadStatic] private static MD5 md5;
 
 	public static byte[] Encrypt(byte[] bytes, Type type)
 	{
