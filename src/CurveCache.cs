@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SLinq;
+using System.Linq;
 
 public class CurveCache : MonoBehaviour
 {

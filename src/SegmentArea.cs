@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SLinq;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
