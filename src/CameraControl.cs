@@ -124,14 +124,14 @@ public class CameraControl : MonoBehaviour {
 	 * 	for the main game camera in the simplified crossfade
 	 * 	scripts).
 	 */
-	public Coroutine CrossFade (CameraScript script, float duration, int layer, EasingType t, bool useTimeScale) {
+	public Coroutine CrossFade (CameraScript script, float duration, int layer, EasingType easingType, bool useTimeScale) {
 		CameraLayer cl		= null;
 
 		if (! layerIndex.TryGetValue (layer, out cl)) {
 			cl	= CreateLayer (layer);
 		}
 
-		return cl.CrossFade (script, duration, t, useTimeScale);
+		return cl.CrossFade (script, duration, easingType, useTimeScale);
 	}
 
 	/* 
@@ -155,8 +155,8 @@ public class CameraControl : MonoBehaviour {
 	 * 	uses the default camera layer to crossfade between two
 	 * 	camera scripts .
 	 */
-	public Coroutine CrossFade (CameraScript script, float duration, EasingType t) {
-		return CrossFade (script, duration, 0, t, true);
+	public Coroutine CrossFade (CameraScript script, float duration, EasingType easingType) {
+		return CrossFade (script, duration, 0, easingType, true);
 	}
 
 	/*
@@ -240,9 +240,9 @@ public class CameraControl : MonoBehaviour {
 		var weightSum	= 0f;
 
 		for (int i=0; i<layers.Count; i++) {
-			Vector3 v3		= dstPos;
-			Vector3 v3b		= dstFwd;
-			Vector3 v3c		= dstUp;
+			Vector3 layerPos	= dstPos;
+			Vector3 layerFwd	= dstFwd;
+			Vector3 layerUp		= dstUp;
 			float	fov		= dstFov;
 
 			// Clips the layer's weight to what is left under a total of 1. Example: layers at 0.7
@@ -251,10 +251,10 @@ public class CameraControl : MonoBehaviour {
 
 			if (weight > 0) {
 				weightSum	+= weight;
-				layers[i].GetPositionAndLookVector (ref v3, ref v3b, ref v3c, ref fov);
-				posSum		+= v3 * weight;
-				fwdSum		+= v3b * weight;
-				upSum		+= v3c * weight;
+				layers[i].GetPositionAndLookVector (ref layerPos, ref layerFwd, ref layerUp, ref fov);
+				posSum		+= layerPos * weight;
+				fwdSum		+= layerFwd * weight;
+				upSum		+= layerUp * weight;
 				fovSum		+= fov * weight;	
 			}
 
