@@ -22,23 +22,23 @@ public class CameraLayer
 		layerNumber			= number;
 	}
 
-	public Coroutine CrossFade (CameraScript	r,
+	public Coroutine CrossFade (CameraScript	script,
 								float	duration,
-								EasingType t,
+								EasingType easingType,
 								bool useTimeScale)
 	{
-		return coroutineRunner.StartCoroutine (CrossFadeImpl (r, duration, t, useTimeScale));
+		return coroutineRunner.StartCoroutine (CrossFadeImpl (script, duration, easingType, useTimeScale));
 	}
 
-	private IEnumerator CrossFadeImpl (CameraScript r,
+	private IEnumerator CrossFadeImpl (CameraScript script,
 										float duration,
-										EasingType t,
+										EasingType easingType,
 										bool useTimeScale) 
 	{
-		if (r) {
+		if (script) {
 			// The new script starts moving at once, even while it waits for an earlier fade to
 			// finish.
-			r.StartMoving ();
+			script.StartMoving ();
 		}		
 		
 		// Wait for any current fades to complete before playing this fade
@@ -47,17 +47,17 @@ public class CameraLayer
 		}
 		
 		// If we're not currently blending with anyone, just fade in camera into existence
-		if (current == null && r != null) {
-			current			= r;
+		if (current == null && script != null) {
+			current			= script;
 			yield return coroutineRunner.StartCoroutine (FadeLayer (1, duration, useTimeScale));
 			
 			// If no new camera is given, fade the whole layer out
-		} else if (current != null && r == null) {
+		} else if (current != null && script == null) {
 			yield return coroutineRunner.StartCoroutine (FadeLayer (0, duration, useTimeScale));
 			
 			// If not, just cross-fade with the one camera, and cut out the other
 		} else {
-			yield return coroutineRunner.StartCoroutine (CrossFadeScript (r, duration, t, useTimeScale));
+			yield return coroutineRunner.StartCoroutine (CrossFadeScript (script, duration, easingType, useTimeScale));
 		}
 	}
 
