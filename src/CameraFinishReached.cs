@@ -54,9 +54,9 @@ public class CameraFinishReached : CameraScript
         Vector3 path = s.DerivativePerfect(curveTime).normalized;
 
         Vector3 right = Vector3.Cross(Vector3.up, path);
-        Vector3 left = Vector3.Cross(path, right);
+        Vector3 pathUp = Vector3.Cross(path, right);
 
-        pos = s.EvaluatePerfect(curveTime) + ((Vector3) player.currentOffset) + right * offset.x + left * offset.y +
+        pos = s.EvaluatePerfect(curveTime) + ((Vector3) player.currentOffset) + right * offset.x + pathUp * offset.y +
               path * offset.z;
 
         // Only the look direction is smoothed; the position follows the road exactly each frame.
@@ -87,9 +87,7 @@ public class CameraFinishReached : CameraScript
                 distToWalk -= distWalkedSoFar;
                 time = 1;
 
-                Segment cur = seg;
-
-                seg = roadManager.GetPrevious(cur);
+                seg = roadManager.GetPrevious(seg);
             }
         }
     }
