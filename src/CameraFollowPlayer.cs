@@ -45,20 +45,20 @@ public class CameraFollowPlayer : CameraScript {
         float dist = v.magnitude;
         Vector3 toLookAt = v / dist;
 
-        Vector3 tmpUp = Quaternion.AngleAxis(player.playerCamRotation.rotationZ, playerTrans.forward) * Vector3.up;
+        Vector3 targetUp = Quaternion.AngleAxis(player.playerCamRotation.rotationZ, playerTrans.forward) * Vector3.up;
 
         // On the first frame after OnStartMoving the camera snaps; after that it eases at
         // 2×deltaTime per frame.
         if (reset)
         {
             forward = toLookAt;
-            up = tmpUp;
+            up = targetUp;
             reset = false;
         }
         else
         {
             forward = Vector3.Slerp(forward, toLookAt, 2 * Time.deltaTime);
-            up = Vector3.Slerp(up, tmpUp, 2 * Time.deltaTime);
+            up = Vector3.Slerp(up, targetUp, 2 * Time.deltaTime);
         }
 
         Vector2 segmentSize = player.currentSegmentSize;
@@ -69,9 +69,7 @@ public class CameraFollowPlayer : CameraScript {
                                                      player.yInput * (segmentSize.y - 1),
                                                      0);
 
-        Vector3 relativeOffset = player.linePos - v + playerTrans.TransformDirection(relativeHandlePosition);
-
-        pos = relativeOffset;
+        pos = player.linePos - v + playerTrans.TransformDirection(relativeHandlePosition);
 
         // Changes the offset used from the next frame onward, lowering the mid point as yInput
         // rises.
