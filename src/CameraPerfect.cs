@@ -28,12 +28,9 @@ public class CameraPerfect : CameraScript {
 
         // Searches only the player's current segment, so near the segment start the point clamps
         // to that segment.
-        Vector3 closestPoint = player.currentSegment.ClosestPointPerfect(est, out time);
+        pos = player.currentSegment.ClosestPointPerfect(est, out time);
 
-        pos = closestPoint;
-
-		Vector3 frwd = player.transform.position - pos;
-        forward = frwd;
+        forward = player.transform.position - pos;
 
         up = player.transform.up;
     }
