@@ -39,19 +39,19 @@ public class CameraWobbleFixedPosition : CameraScript {
         {
             // The array must not be empty; wraps with modulo, so with three points the order is
             // 0→1, 1→2, 2→0, and so on.
-            Transform tmp = positions[index];
-            myPos = tmp.position;
-            myFwd = tmp.forward;
+            Transform waypoint = positions[index];
+            myPos = waypoint.position;
+            myFwd = waypoint.forward;
 
             index++; index %= positions.Length;
 
-            tmp = positions[index];
+            waypoint = positions[index];
 
             Vector3 startPos = myPos;
-            Vector3 targetPos = tmp.position;
+            Vector3 targetPos = waypoint.position;
 
             Vector3 startFwd = myFwd;
-            Vector3 targetFwd = tmp.forward;
+            Vector3 targetFwd = waypoint.forward;
 
             Timer t = new Timer(wobbleDuration);
 
