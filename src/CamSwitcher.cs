@@ -20,7 +20,7 @@ public class CamSwitcher : MonoBehaviour
     
     private Coroutine _crossing;
 
-    private CameraLayer perfectLayer;
+    private CameraLayer hitCamLayer;
     
     private CameraLayer zoomLayerA;
     private CameraLayer zoomLayerB;
@@ -65,8 +65,8 @@ public class CamSwitcher : MonoBehaviour
         {
             if (camLayers[i].layerNumber == 1000)
             {
-                perfectLayer = camLayers[i];
-                perfectLayer.weight = 0;
+                hitCamLayer = camLayers[i];
+                hitCamLayer.weight = 0;
             }
 
             if (camLayers[i].layerNumber == 2000)
@@ -182,7 +182,7 @@ public class CamSwitcher : MonoBehaviour
             if (!player.shieldControl.shieldActive)
             {
                 // Each direction stops the other coroutine first, so the two never fight over
-                // perfectLayer.weight.
+                // hitCamLayer.weight.
                 StopCoroutine("ToNormal");
                 StartCoroutine("ToHitCam", 0.25f);
             }
@@ -237,10 +237,10 @@ public class CamSwitcher : MonoBehaviour
         
         while (t)
         {
-            perfectLayer.weight = t.progress;
+            hitCamLayer.weight = t.progress;
             yield return null;
         }
-        perfectLayer.weight = 1;
+        hitCamLayer.weight = 1;
     }
 
     private IEnumerator ToNormal(float dur)
@@ -253,14 +253,14 @@ public class CamSwitcher : MonoBehaviour
         Timer t = new Timer(dur);
 
         // Starts from the current weight, so an unfinished ToHitCam blends back without a jump.
-        float startFrom = perfectLayer.weight;
+        float startFrom = hitCamLayer.weight;
         
         while (t)
         {
-            perfectLayer.weight = Mathf.Lerp(startFrom, 0, t.progress);
+            hitCamLayer.weight = Mathf.Lerp(startFrom, 0, t.progress);
             yield return null;
         }
 
-        perfectLayer.weight = 0;
+        hitCamLayer.weight = 0;
     }
 }
