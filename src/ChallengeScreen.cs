@@ -343,15 +343,15 @@ public class ChallengeScreen : InterfaceScreen
     {
         for(int i = 0; i < challengesPerTab; i++)
         {
-            string cn = "challenges-" + i + "-accept";
-            string cr = "challenges-" + i + "-remove";
-            buttonManager.UnsubscribeButton(cn);
-            buttonManager.UnsubscribeButton(cr);
+            string accept = "challenges-" + i + "-accept";
+            string remove = "challenges-" + i + "-remove";
+            buttonManager.UnsubscribeButton(accept);
+            buttonManager.UnsubscribeButton(remove);
         
             if(ChallengeOffset + i < SessionManager.challenges.Count)
             {
-                buttonManager.SubscribeButton(cn, false);
-                buttonManager.SubscribeButton(cr, false);
+                buttonManager.SubscribeButton(accept, false);
+                buttonManager.SubscribeButton(remove, false);
             }
         }
         
