@@ -108,9 +108,9 @@ public class ChallengersBar : InterfaceScreen
 		{
 			case State.Type.LOGGED_OUT:
 			{
-				string y = Localization.Translate("login_to_challenge").ToUpper();
-				TextUtils.LabelWithShadow(Master2D.Rectangle("menu-challenges-tab"), y, challengesTabTextStyle.guiStyle);
-				TextUtils.LabelWithOverlay(Master2D.Rectangle("menu-challenges-tab"), y, challengesTabTextStyle.guiStyle, steelFontStyle.guiStyle.normal.background);
+				string txt = Localization.Translate("login_to_challenge").ToUpper();
+				TextUtils.LabelWithShadow(Master2D.Rectangle("menu-challenges-tab"), txt, challengesTabTextStyle.guiStyle);
+				TextUtils.LabelWithOverlay(Master2D.Rectangle("menu-challenges-tab"), txt, challengesTabTextStyle.guiStyle, steelFontStyle.guiStyle.normal.background);
 			}
 			break;
 
