@@ -48,8 +48,7 @@ public class Aspect
         var screenPoint = TransformFromRect(anchor.anchorPoint, oldPixelRect);
         var rectPoint = TransformToRect(screenPoint, oldContext);
         var newScreenPoint = TransformFromRect(rectPoint, newContext);
-        var offset = newScreenPoint - screenPoint;
-        return offset;
+        return newScreenPoint - screenPoint;
     }
 
     private Vector2 GetScaleMultiplier(AspectType type, Rect oldPixelRect, Rect oldContext, Rect newContext)
