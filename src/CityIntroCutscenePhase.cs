@@ -83,8 +83,8 @@ public class CityIntroCutscenePhase : LevelPhase {
 		completed = true;
 	}
 
-	IEnumerator DoSlowDown(float duraction, float targetTimeScale) {
-		Timer t = new Timer(duraction);
+	IEnumerator DoSlowDown(float duration, float targetTimeScale) {
+		Timer t = new Timer(duration);
 		// Re-adds the modifier every frame; at half of 1s with target 0.35 the scale is Lerp(1,
 		// 0.35, 0.5) = 0.675.
 		while (t) {

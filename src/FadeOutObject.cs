@@ -28,7 +28,7 @@ public static class FadeOutObject
 		yield return Coroutines.Run(Fade(renderer, fadeTime, false));
 	}
 
-	private static IEnumerator Fade(Renderer renderer, float fadeTime, bool useOriginalAlpa)
+	private static IEnumerator Fade(Renderer renderer, float fadeTime, bool useOriginalAlpha)
 	{
 		Material[] mats = renderer.materials;
 		// Each material's alpha before the fade, read once so the fade does not compound.
@@ -40,7 +40,7 @@ public static class FadeOutObject
 			foreach(Material mat in mats)
 			{
 				float originalAlpha;
-				if(useOriginalAlpa)
+				if(useOriginalAlpha)
 					originalAlpha = alphas[System.Array.IndexOf(mats, mat)];
 				else
 					originalAlpha = 1.0f;
