@@ -47,7 +47,7 @@ public class CurveObject : MonoBehaviour
         return new Bezier(p1.position, p1.outPoint, p2.inPoint, p2.position);
     }
 
-    private CompoundedCurve GenerateCurve(List<CurveControlPoint> ccpl)
+    private CompoundedCurve GenerateCurve(List<CurveControlPoint> controlPoints)
     {
         // In play mode the stored pieces are used as they are, so the control points are not read.
         // CacheCurve is therefore only reached outside play mode or without a cache.
@@ -56,20 +56,20 @@ public class CurveObject : MonoBehaviour
             return cache.GetCurveFromCache();
         }
 
-        if (ccpl.Count >= 2)
+        if (controlPoints.Count >= 2)
         {
             CompoundedCurve c = new CompoundedCurve();
 
-            CurveControlPoint prev = ccpl[0];
-            for (int i = 1; i < ccpl.Count; i++)
+            CurveControlPoint prev = controlPoints[0];
+            for (int i = 1; i < controlPoints.Count; i++)
             {
-                c.Add(CreateCurveFromPoints(prev, ccpl[i]));
-                prev = ccpl[i];
+                c.Add(CreateCurveFromPoints(prev, controlPoints[i]));
+                prev = controlPoints[i];
             }
             if (circle)
             {
                 // Closing piece from the last point back to the first.
-                c.Add(CreateCurveFromPoints(prev, ccpl[0]));
+                c.Add(CreateCurveFromPoints(prev, controlPoints[0]));
             }
             c.ReplaceStraightBeziersByLines(1e-3f);
             if (cache != null)
