@@ -54,13 +54,13 @@ public class GhostData : System.Collections.Hashtable
 	/// </summary>
 	public GhostData (Hashtable ht)
 	{
-		Hashtable ht2 = (Hashtable) ht["game_data"];
+		Hashtable gameData = (Hashtable) ht["game_data"];
 		
-		seed = (int) (float) ht2["seed"];
+		seed = (int) (float) gameData["seed"];
 		
 		positions = new ArrayList();
 
-		ArrayList ps = (ArrayList) ht2["positions"];
+		ArrayList ps = (ArrayList) gameData["positions"];
 
 		for (int i = 0; i < ps.Count; i++)
 		{
