@@ -132,7 +132,7 @@ public class Chopper : MonoBehaviour
 	private IEnumerator WaitUntilInRange()
 	{
 		// 900 squared. The comparison uses the horizontal distance only, ignoring altitude.
-		float maxDist = 810000;
+		float maxSqrDist = 810000;
 		float sqrDist = float.PositiveInfinity;
 		
 		do
@@ -141,7 +141,7 @@ public class Chopper : MonoBehaviour
 			sqrDist = (trans.position - traveller.position).FlattenY().sqrMagnitude;
 			yield return null;
 		
-		} while (sqrDist > maxDist);
+		} while (sqrDist > maxSqrDist);
 		
 		GameEvents.instance.bossArrived.Invoke();
 		yield return null;
@@ -250,14 +250,14 @@ public class Chopper : MonoBehaviour
 	{
 		// Spawned at the chopper and then moved to the launcher. AssignTarget runs before the new
 		// object's Start.
-		GameObject pj = (GameObject)Instantiate(missilePrefab, transform.position, transform.rotation);
+		GameObject missile = (GameObject)Instantiate(missilePrefab, transform.position, transform.rotation);
 		
 		// alternate between the two launchers
 		Transform launcher = _altFire? launcher1 : launcher2;
-		pj.transform.position = launcher.position;
-		pj.transform.forward = launcher.forward;
+		missile.transform.position = launcher.position;
+		missile.transform.forward = launcher.forward;
 		
-		Projectile projectile = pj.GetComponentInChildren<Projectile>();
+		Projectile projectile = missile.GetComponentInChildren<Projectile>();
 		projectile.AssignTarget(traveller.gameObject);
 		
 		// toggle firing
