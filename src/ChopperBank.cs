@@ -42,9 +42,9 @@ public class ChopperBank : MonoBehaviour
 		float roll = 0f;
 
 		// Moving toward the left side gives positive roll. Moving right gives negative roll.
-		Vector3 t = (-chopperRoot.right).FlattenY();
+		Vector3 left = (-chopperRoot.right).FlattenY();
 
-		dot = Vector3.Dot(t, motionNormalized);
+		dot = Vector3.Dot(left, motionNormalized);
 
 		roll = Mathf.Clamp(mag/this.maxRollSpeed, 0f, 1f);
 		roll *= dot;
