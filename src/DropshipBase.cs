@@ -120,14 +120,14 @@ public class DropshipBase : MonoBehaviour
 
     protected IEnumerator DoBehaviour()
     {
-        float       maxDist     = 900f * 900f;
+        float       maxSqrDist  = TRIGGER_DISTANCE * TRIGGER_DISTANCE;
         float       sqrDist     = float.PositiveInfinity;
         do
         {
             sqrDist             = Math.FlattenY(trans.position - traveller.position).sqrMagnitude;
             yield return null;
         }
-        while (sqrDist > maxDist);
+        while (sqrDist > maxSqrDist);
 
         GameEvents.instance.bossArrived.Invoke();
 
