@@ -85,7 +85,6 @@ public class GhostData : System.Collections.Hashtable
 	
 	public string toJSON()
 	{
-		string json = JSON.JsonEncode(this);
-		return json;
+		return JSON.JsonEncode(this);
 	}
 }
