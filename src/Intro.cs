@@ -34,9 +34,9 @@ public class Intro : InterfaceScreen
         
         GUI.DrawTexture(Master2D.Rectangle("intro-logo"), Localization.GetImage("Game", "game_logo"));
 
-		string localizedYoucInYouc = Localization.Translate("game_subtitle").ToUpper();
-		TextUtils.LabelWithShadow(Master2D.Rectangle("intro-game-subtitle"), localizedYoucInYouc, gameSubtitleTextStyle.guiStyle);
-		TextUtils.LabelWithOverlay(Master2D.Rectangle("intro-game-subtitle"), localizedYoucInYouc, gameSubtitleTextStyle.guiStyle, steelFont);
+		string subtitle = Localization.Translate("game_subtitle").ToUpper();
+		TextUtils.LabelWithShadow(Master2D.Rectangle("intro-game-subtitle"), subtitle, gameSubtitleTextStyle.guiStyle);
+		TextUtils.LabelWithOverlay(Master2D.Rectangle("intro-game-subtitle"), subtitle, gameSubtitleTextStyle.guiStyle, steelFont);
 
         // The GUI.Button result is ignored; the click is read from the button manager below.
         GUI.Button(Master2D.Rectangle("intro-big-button-001"), Localization.Translate("intro_play_game").ToUpper(), startButtonStyle.guiStyle);
