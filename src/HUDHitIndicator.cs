@@ -30,12 +30,12 @@ public class HUDHitIndicator : MonoBehaviour
 	{
 		var obj = new GameObject("HitIndicator");
 		obj.transform.parent = parent;
-		var x = obj.AddComponent<HUDHitIndicator>();
-		x.reference = reference;
-		x.worldPos = worldPos;
-		x.texture = texture;
-		x.screenCenter = center;
-		return x;
+		var indicator = obj.AddComponent<HUDHitIndicator>();
+		indicator.reference = reference;
+		indicator.worldPos = worldPos;
+		indicator.texture = texture;
+		indicator.screenCenter = center;
+		return indicator;
 	}
 	
 	private float alpha
