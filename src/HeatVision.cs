@@ -188,7 +188,7 @@ public class HeatVision : SpecialPower {
 			return;
 		
 		var forward = trans.forward.FlattenY();
-		float lightMax = maximumDistance * maximumDistance, lightMin = minimumDistance * minimumDistance;
+		float maxSqrDistance = maximumDistance * maximumDistance, minSqrDistance = minimumDistance * minimumDistance;
 		var dot = minimumDot;
 		HeatVisionTarget newTarget = null;
 		
@@ -197,7 +197,7 @@ public class HeatVision : SpecialPower {
 			var target = targets[i];
 			var delta = target.trans.position - trans.position;
 			var deltaMag = delta.sqrMagnitude;
-			if (deltaMag < lightMax && deltaMag > lightMin) {
+			if (deltaMag < maxSqrDistance && deltaMag > minSqrDistance) {
 				var currentDot = Vector3.Dot(delta.normalized, forward);
 				if (currentDot > dot) {
 					var valid = true;
@@ -216,7 +216,7 @@ public class HeatVision : SpecialPower {
 				
 				// Targets in the band that are behind the player are dropped from the list for good,
 				// since targets subscribe only once.
-				if (currentDot < 0 || deltaMag < lightMin)
+				if (currentDot < 0 || deltaMag < minSqrDistance)
 					targets.RemoveAt(i);
 			}
 		}
