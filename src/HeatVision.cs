@@ -147,9 +147,9 @@ public class HeatVision : SpecialPower {
 		
 		bestTarget = target;
 		
-		ParticleBeam cpb = ParticleBeam.Create(shotPrefab, origin.position, target.targetPosition.position);
-		cpb.fadeoutAfterTime = shotHeatupTime;
-		cpb.SetOrigin(origin);
+		ParticleBeam beam = ParticleBeam.Create(shotPrefab, origin.position, target.targetPosition.position);
+		beam.fadeoutAfterTime = shotHeatupTime;
+		beam.SetOrigin(origin);
 		
 		shotPlayer.PlayAsset(shotSound);
 		
