@@ -142,10 +142,10 @@ public class LoadingScreen : InterfaceScreen
 		}
 
 		// A level without a LevelInitialization is taken as ready at once.
-		LevelInitialization go = Hierarchy.GetComponentWithTag<LevelInitialization>();
-		if (go != null)
+		LevelInitialization levelInitialization = Hierarchy.GetComponentWithTag<LevelInitialization>();
+		if (levelInitialization != null)
 		{
-			while (!go.ready)
+			while (!levelInitialization.ready)
 			{
 				yield return null;
 			}
