@@ -30,7 +30,7 @@ public class LevelInitialization : MonoBehaviour {
 			}
 
 			//not entirely accurate; for ease I let each call of Initialize() count as equal.
-			internalProgress += 1f/(float)initializers.Count;
+			internalProgress += 1f/initializers.Count;
 		}
 		ready = true;
 	}
