@@ -88,10 +88,10 @@ public class GhostHUD : MonoBehaviour
         float ghostDist =  PlayerSpawner.Instance.ghost._distanceFlown;
         // Progress is distance over a 25000 m course, clamped to 0..1; for example, 5000 m gives
         // 0.2.
-        float ghostProgress = Mathf.Clamp(ghostDist / 25000f, 0f, 1f);
+        float ghostProgress = Mathf.Clamp(ghostDist / RaceController.RACE_DISTANCE, 0f, 1f);
         // PLAYER DATA
         float playerDist = PlayerSpawner.Instance.instance.distanceFlown;
-        float playerProgress = Mathf.Clamp(playerDist / 25000f, 0f, 1f);
+        float playerProgress = Mathf.Clamp(playerDist / RaceController.RACE_DISTANCE, 0f, 1f);
         // PROGRESS DELTA - Between player and ghost
         float progressDelta = Mathf.Abs(playerProgress - ghostProgress);
         // Maker text frame for the ghost icon smaller when far, and larger when near
@@ -185,7 +185,7 @@ public class GhostHUD : MonoBehaviour
         // clamp position so icon stays on screen    
         iconPosition.x = Mathf.Clamp(iconPosition.x, 0 + hudIconSize / 2, Screen.width - hudIconSize / 2);
         // but you still want to show on the sides even whe far, just not on top
-        string distanceMeasurement = Mathf.RoundToInt(progressDelta * 25000f) + " m";
+        string distanceMeasurement = Mathf.RoundToInt(progressDelta * RaceController.RACE_DISTANCE) + " m";
         if (playerProgress > ghostProgress)
         {
             // No distance text is shown while the player leads.
