@@ -78,7 +78,7 @@ public class Homing : MonoBehaviour
 				
 				// 0.0174532925 converts degrees to radians: at most maxRotation degrees of turn
 				// per second.
-				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,0.0174532925f * maxRotation*Time.deltaTime,0);
+				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,Mathf.Deg2Rad * maxRotation*Time.deltaTime,0);
 			}
 		}
 	}

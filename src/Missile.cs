@@ -38,7 +38,7 @@ public class Missile : Projectile
 				
 				// 0.0174532925 converts degrees to radians, so it turns at most maxRotation
 				// degrees per second.
-				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,0.0174532925f * maxRotation*Time.deltaTime,0);
+				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,Mathf.Deg2Rad * maxRotation*Time.deltaTime,0);
 			}
 			heading = target.position - trans.position;
 
