@@ -35,13 +35,13 @@ public class RaceController : MonoBehaviour
     }
 
     bool _raceDone;
-    bool aLwAySsSpAwNbOsS;
+    bool alwaysSpawnBoss;
 
     void Awake()
     {
         spawnBoss = false;
 
-        if (aLwAySsSpAwNbOsS)
+        if (alwaysSpawnBoss)
         {
             Debug.LogError("NOTE: ALWAYS SPAWNING BOSS!", gameObject);
             Debug.Break();
