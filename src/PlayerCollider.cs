@@ -156,19 +156,16 @@ public class PlayerCollider : MonoBehaviour {
                 break;
             case "BuildingCollider":
                 // Assumes each list holds at least one clip, as PickRandom picks from it.
-                AudioAsset ba1 = Arrays.PickRandom<AudioAsset>(crashSoundsBuildingIn);
-                crashPlayer.PlayAsset(ba1);
+                crashPlayer.PlayAsset(Arrays.PickRandom<AudioAsset>(crashSoundsBuildingIn));
                 break;
             case "Steel":
-                AudioAsset ba2 = Arrays.PickRandom<AudioAsset>(crashSoundsSteelIn);
-                crashPlayer.PlayAsset(ba2);
+                crashPlayer.PlayAsset(Arrays.PickRandom<AudioAsset>(crashSoundsSteelIn));
                 break;
             case "Missile":
                 break;
             // Unlisted tags play the building crash sound.
             default:
-                AudioAsset ba3 = Arrays.PickRandom<AudioAsset>(crashSoundsBuildingIn);
-                crashPlayer.PlayAsset(ba3);
+                crashPlayer.PlayAsset(Arrays.PickRandom<AudioAsset>(crashSoundsBuildingIn));
                 break;
         }
         #endregion
@@ -183,8 +180,7 @@ public class PlayerCollider : MonoBehaviour {
             case "Pickup":
                 break;
             case "BuildingCollider":
-                AudioAsset ba1 = Arrays.PickRandom<AudioAsset>(crashSoundsBuildingOut);
-                crashPlayer.PlayAsset(ba1);
+                crashPlayer.PlayAsset(Arrays.PickRandom<AudioAsset>(crashSoundsBuildingOut));
                 break;
             case "Steel":
                 
