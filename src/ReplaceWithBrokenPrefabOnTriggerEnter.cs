@@ -4,7 +4,7 @@ public class ReplaceWithBrokenPrefabOnTriggerEnter : MonoBehaviour {
 	public LayerMask msk;
 	public GameObject replacement;
 	
-	float powerOfGoodbye = 15000;
+	float destructionPower = 15000;
 	/// <summary>
 	/// Spawns the broken prefab at the parent's pose and hides the intact parent without destroying
 	/// it.
@@ -18,12 +18,12 @@ public class ReplaceWithBrokenPrefabOnTriggerEnter : MonoBehaviour {
 		
 		Destruction destruction = go.GetComponent<Destruction>();
 		// Fixed push strength of 15000 passed to the broken copy.
-		destruction.powerOfDestruction = powerOfGoodbye;
+		destruction.powerOfDestruction = destructionPower;
 		destruction.Destruct(triggerTransform.transform);
 		
-		Renderer[] goddamn = parent.gameObject.GetComponentsInChildren<Renderer>(); 
+		Renderer[] renderers = parent.gameObject.GetComponentsInChildren<Renderer>(); 
 		
-		foreach(Renderer r in goddamn){
+		foreach(Renderer r in renderers){
 			r.enabled = false;	
 		}
 	}
