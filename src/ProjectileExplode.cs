@@ -24,17 +24,17 @@ public class ProjectileExplode : ProjectileComponent
 	private IEnumerator LameWaitAndThenDestroy()
 	{
 		Timer timer = new Timer(1f);
-		Renderer[] rennies = this.GetComponentsInChildren<Renderer>();
-		Collider[] collies = this.GetComponentsInChildren<Collider>();
+		Renderer[] renderers = this.GetComponentsInChildren<Renderer>();
+		Collider[] colliders = this.GetComponentsInChildren<Collider>();
 		
-		foreach(Renderer rennie in rennies)
+		foreach(Renderer rend in renderers)
 		{
-			rennie.enabled = false;
+			rend.enabled = false;
 		}
 		
-		foreach(Collider collie in collies)
+		foreach(Collider col in colliders)
 		{
-			collie.enabled = false;
+			col.enabled = false;
 		}
 
 		while(timer)
