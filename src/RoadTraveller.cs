@@ -540,8 +540,8 @@ public class RoadTraveller : MonoBehaviour
 		
 		Vector3 linePosOffsetSum = linePos + (Vector3)offset;
 
-		Vector3 tempRight = trans.right.normalized;
-		Vector3 tempUp = trans.up.normalized;
+		Vector3 right = trans.right.normalized;
+		Vector3 up = trans.up.normalized;
 		
 		// The player faces a point LOOK_AHEAD_DIST ahead on the road, offset included, so heading
 		// follows the curve.
@@ -555,8 +555,8 @@ public class RoadTraveller : MonoBehaviour
 		
 		Vector2 lastInput = new Vector2(xInput, yInput);
 
-		pos = pos + tempRight*(lastInput.x * segmentSize.x);
-		pos = pos + tempUp*(lastInput.y * segmentSize.y);
+		pos = pos + right*(lastInput.x * segmentSize.x);
+		pos = pos + up*(lastInput.y * segmentSize.y);
 
 		// Height is clamped to lowestDepth, which is -10000 unless set, and atLowestDepth reports
 		// when that clamp applied.
