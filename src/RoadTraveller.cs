@@ -681,8 +681,8 @@ public class RoadTraveller : MonoBehaviour
 			{
 				if (specialsLeft > 0)
 				{
-					bool healdSuccesfull = _heatVision.Activate();
-					if (healdSuccesfull)
+					bool heatVisionActivated = _heatVision.Activate();
+					if (heatVisionActivated)
 					{
 						specialsLeft--;
 					}
