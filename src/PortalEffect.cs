@@ -120,19 +120,19 @@ public class PortalEffect : MonoBehaviour
 
 	/// <summary>
 	/// Chains blits: step 0 reads source, the last step writes destination, and steps in between
-	/// alternate between b and c, so no blit reads its own output. With 3 portals the chain is
+	/// alternate between temp and temp2, so no blit reads its own output. With 3 portals the chain is
 	/// source to temp to temp2 to destination.
 	/// </summary>
-	private RenderTexture GetBuffer(RenderTexture a, RenderTexture b, RenderTexture c, RenderTexture d, int cur, int cnt)
+	private RenderTexture GetBuffer(RenderTexture source, RenderTexture temp, RenderTexture temp2, RenderTexture destination, int cur, int cnt)
 	{
 		if(cur == 0)
-			return a;
+			return source;
 		if(cur == cnt)
-			return d;
+			return destination;
 		if(cur % 2 == 1)
-			return b;
+			return temp;
 		else
-			return c;
+			return temp2;
 	}
 
 	void OnRenderImage(RenderTexture source, RenderTexture destination)
