@@ -108,7 +108,7 @@ public class RaceProgressGUI : MonoBehaviour {
 		
 		if (_textureOpponent && PlayerSpawner.Instance.ghost) {
             // Ghost progress is distance flown over 25000, clamped to 0..1.
-            float distance = Mathf.Clamp(PlayerSpawner.Instance.ghost._distanceFlown / 25000f, 0, 1);
+            float distance = Mathf.Clamp(PlayerSpawner.Instance.ghost._distanceFlown / RaceController.RACE_DISTANCE, 0, 1);
             Rect oppBit = Master2D.Rectangle(_RACE_BIT_OPPONENT );
             oppBit.x = _progressBarRect.x + _progressBarRect.width * distance + _progressBitRect.width;
             Rect oppIcon = Master2D.Rectangle(_RACE_ICON_OPPONENT);
