@@ -108,9 +108,9 @@ public class RaceProgressGUI : MonoBehaviour {
 		
 		if (_textureOpponent && PlayerSpawner.Instance.ghost) {
             // Ghost progress is distance flown over 25000, clamped to 0..1.
-            float distance = Mathf.Clamp(PlayerSpawner.Instance.ghost._distanceFlown / RaceController.RACE_DISTANCE, 0, 1);
+            float ghostProgress = Mathf.Clamp(PlayerSpawner.Instance.ghost._distanceFlown / RaceController.RACE_DISTANCE, 0, 1);
             Rect oppBit = Master2D.Rectangle(_RACE_BIT_OPPONENT );
-            oppBit.x = _progressBarRect.x + _progressBarRect.width * distance + _progressBitRect.width;
+            oppBit.x = _progressBarRect.x + _progressBarRect.width * ghostProgress + _progressBitRect.width;
             Rect oppIcon = Master2D.Rectangle(_RACE_ICON_OPPONENT);
             // The icon keeps the layout's offset between icon and arrow, then follows the marker.
             oppIcon.x = oppBit.x - Mathf.Floor (_progressArrowIconRect.width / 2) + (Master2D.Rectangle (_RACE_ICON_OPPONENT ).x - _progressArrowIconRect.x);
