@@ -100,11 +100,11 @@ public class RaceProgressGUI : MonoBehaviour {
 		_progressRaceMat.SetFloat("_AlphaCut", progress);
 		GUIUtils.Draw(_progressBarRect, _progressRaceMat);
 
-		Rect barRect= _progressBitRect;
+		Rect bitRect= _progressBitRect;
 		// The marker is placed at the progress point plus one bit width; for width 200 and
 		// progress 0.5 it sits at bar x + 100 + bit width.
-		barRect.x = _progressBarRect.x + _progressBarRect.width * progress + _progressBitRect.width;
-		GUI.DrawTexture(barRect, progressBit);
+		bitRect.x = _progressBarRect.x + _progressBarRect.width * progress + _progressBitRect.width;
+		GUI.DrawTexture(bitRect, progressBit);
 		
 		if (_textureOpponent && PlayerSpawner.Instance.ghost) {
             // Ghost progress is distance flown over 25000, clamped to 0..1.
@@ -122,7 +122,7 @@ public class RaceProgressGUI : MonoBehaviour {
 
         if (null != _texturePlayer) {
             Rect icon = _progressIconPlayer;
-            icon.x = barRect.x - Mathf.Floor(_progressArrowIconRect.width / 2) + (_progressIconPlayer.x - _progressArrowIconRect.x);
+            icon.x = bitRect.x - Mathf.Floor(_progressArrowIconRect.width / 2) + (_progressIconPlayer.x - _progressArrowIconRect.x);
             Rect frame = Master2D.Rectangle(_RACE_ARROW_PLAYER);
             // Centres the frame over the icon; a frame 10 wider than the icon starts 5 to its
             // left.
@@ -134,7 +134,7 @@ public class RaceProgressGUI : MonoBehaviour {
 
 		Rect arrowRect = _progressArrowIconRect;
 		// The arrow is centred on the marker, using half its width rounded down.
-		arrowRect.x = barRect.x - Mathf.Floor (_progressArrowIconRect.width / 2); 
+		arrowRect.x = bitRect.x - Mathf.Floor (_progressArrowIconRect.width / 2); 
 		GUI.DrawTexture (arrowRect, progressArrowIcon);
 	}
 }
