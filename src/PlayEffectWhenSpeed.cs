@@ -13,7 +13,7 @@ public class PlayEffectWhenSpeed : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Plays within speedLessThanMax of 300; with 10, at 290 and above.
-		if (trav.forward_speed >= 300 - speedLessThanMax) {
+		if (trav.forward_speed >= RoadTraveller.BOOST_SPEED - speedLessThanMax) {
 			particleSystem.Play();
 		} else {
 			particleSystem.Stop ();
