@@ -12,8 +12,8 @@ public class Notification : MonoBehaviour {
 	public class NotificationHandle {
 		public readonly string titleKey;
 		public readonly string textKey;
-		public NotificationHandle(string title, string text, bool useCentered) {
-			titleKey = title; textKey = text; this.useCentered = useCentered;
+		public NotificationHandle(string titleKey, string textKey, bool useCentered) {
+			this.titleKey = titleKey; this.textKey = textKey; this.useCentered = useCentered;
 		}
 
 		public string title {
