@@ -11,14 +11,14 @@ public class ParticleNudger : MonoBehaviour{
 	// how many particles to control at once
 	public int particleCount;
 	
-	ParticleSystem.Particle[] particels; 	// The Particles
+	ParticleSystem.Particle[] particles; 	// The Particles
 	public ParticleSystem    particleSys;  	// ParticleSystem
 
 	
 	// Use this for initialization
 	public void DoIT() {
 		// Creates a new Particles with particleCount-amount of space in it
-		particels = new ParticleSystem.Particle[particleCount]; 
+		particles = new ParticleSystem.Particle[particleCount]; 
 		// Emitts particleCount amount of particles
 		particleSys.Emit(particleCount); 
 		// Starts the action
@@ -27,15 +27,15 @@ public class ParticleNudger : MonoBehaviour{
 	IEnumerator DoNudge() {
 		// Runs until the object is destroyed; calling DoIT again starts a second loop.
 		while(true) {
-			int count = particleSys.GetParticles(particels); //gets the particle
+			int count = particleSys.GetParticles(particles); //gets the particle
 			for (int i = 0; i < count; i++) {
 				// Only particles inside nudgeRadius get the push. It is added every frame, so
 				// their velocity keeps growing while they stay inside.
-				if (Vector3.Distance(particels[i].position, nudgePos.position) < nudgeRadius) {
-					particels[i].velocity += nudger.velocity * velocityPerc;
+				if (Vector3.Distance(particles[i].position, nudgePos.position) < nudgeRadius) {
+					particles[i].velocity += nudger.velocity * velocityPerc;
 				}
 			}
-			particleSys.SetParticles(particels, count);
+			particleSys.SetParticles(particles, count);
 
 			yield return null;
 		}
