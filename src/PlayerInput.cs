@@ -206,10 +206,10 @@ public class PlayerInput : MonoBehaviour {
         input.y = Mathf.Clamp(((mp.y / Screen.height) - .5f) * 2f, -1f, 1f);
 
         // And smooth it out a bit
-        Vector3 s = Vector3.Lerp(new Vector3(traveller.xInput, traveller.yInput, 0), input, Time.deltaTime * 1.5f);
+        Vector3 smoothed = Vector3.Lerp(new Vector3(traveller.xInput, traveller.yInput, 0), input, Time.deltaTime * 1.5f);
 
-        traveller.xInput = s.x;
-        traveller.yInput = s.y;
+        traveller.xInput = smoothed.x;
+        traveller.yInput = smoothed.y;
     }
     
     // Returns true if should continue..
