@@ -12,8 +12,8 @@ public class SetLowestDepthForThePlayer : MonoBehaviour
 	/// <summary>
 	/// Applies to every spawn, so respawns get the same floor.
 	/// </summary>
-	void OnPlayerSpawned (GameObject gameObject){
-		RoadTraveller player = gameObject.GetComponentInChildren<RoadTraveller>();
+	void OnPlayerSpawned (GameObject playerObject){
+		RoadTraveller player = playerObject.GetComponentInChildren<RoadTraveller>();
 		player.lowestDepth = lowestDepthForThePlayer;
     }
 }
