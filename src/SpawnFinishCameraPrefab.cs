@@ -20,8 +20,8 @@ public class SpawnFinishCameraPrefab : MonoBehaviour
     IEnumerator WaitAndSpawn()
     {
         yield return new WaitForSeconds(0.333f);
-        GameObject gogo = (GameObject)GameObject.Instantiate(finishCameraScenePrefab, Vector3.zero, Quaternion.identity);
-        CameraScript cs = gogo.GetComponentInChildren<CameraScript>();
+        GameObject finishCamera = (GameObject)GameObject.Instantiate(finishCameraScenePrefab, Vector3.zero, Quaternion.identity);
+        CameraScript cs = finishCamera.GetComponentInChildren<CameraScript>();
 
         CameraControl cc = Hierarchy.GetComponentWithTag<CameraControl>("CameraSystem");
         RoadManager rm = Hierarchy.GetComponentWithTag<RoadManager>();
