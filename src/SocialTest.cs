@@ -71,8 +71,7 @@ public class SocialTest : MonoBehaviour
         if (GUI.Button(loadButtonRect, "Load")) { StartCoroutine(DownloadTest()); }
 
         // toggle stuff
-        bool isEditor = Application.isEditor;
-        if (isEditor)
+        if (Application.isEditor)
         {
             // Key must be held for the 2 second timer before toggling; releasing resets the wait.
             if (Input.GetKey(TOGGLE_KEY))
