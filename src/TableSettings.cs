@@ -93,9 +93,9 @@ public class TableSettings
 
 		// Colors are weighted by their own alpha and added, so two opaque colors can exceed 1 per
 		// channel; alpha is the larger of the two.
-		Color temp = cStyleRef.textColor * cStyleRef.textColor.a + rStyleRef.textColor * rStyleRef.textColor.a;
-		temp.a = Mathf.Max(cStyleRef.textColor.a, rStyleRef.textColor.a);
-		styleBlend[col][row].normal.textColor = temp;
+		Color blendedColor = cStyleRef.textColor * cStyleRef.textColor.a + rStyleRef.textColor * rStyleRef.textColor.a;
+		blendedColor.a = Mathf.Max(cStyleRef.textColor.a, rStyleRef.textColor.a);
+		styleBlend[col][row].normal.textColor = blendedColor;
 
 		styleBlend[col][row].contentOffset = (cStyleRef.contentOffset + rStyleRef.contentOffset) / 2;
 	}
