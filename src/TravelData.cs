@@ -151,7 +151,6 @@ public class TravelData : MonoBehaviour
 	{
 		// The segment seed is saved with the positions so a replay can rebuild the same track.
 		gd = new GhostData(positions, SegmentPool.mySpecialRandomSeed);
-		string dataJSON = gd.toJSON();
 		PlayerPrefs.SetString("ghost_data", gd.toJSON());
 		return gd;
 	}
