@@ -12,7 +12,7 @@ public class SonicBoomOnSpeed : MonoBehaviour {
 	
 	void Update () {
 		// The effect is spawned once per crossing of the threshold; dropping below rearms it.
-		if (trav.forward_speed >= 300 - speedLessThanMax) {
+		if (trav.forward_speed >= RoadTraveller.BOOST_SPEED - speedLessThanMax) {
 			if(!speeding){
 				GameObject newFx = Instantiate(fx, fxPos.position, fxPos.rotation) as GameObject;
 				// Parented to fxPos so the effect moves with the car.

@@ -10,7 +10,7 @@ public class TrailOnSpeed : MonoBehaviour {
 	
 	void Update () {
 		// Trail is on only at or above 300 minus speedLessThanMax.
-		if (trav.forward_speed >= 300 - speedLessThanMax) {
+		if (trav.forward_speed >= RoadTraveller.BOOST_SPEED - speedLessThanMax) {
 			if(!speeding){
 				trail.enabled = true;
 				speeding = true;
