@@ -76,7 +76,7 @@ public class Homing : MonoBehaviour
 
 				Vector3 headingNormalized = heading.normalized;
 				
-				// 0.0174532925 converts degrees to radians: at most maxRotation degrees of turn
+				// Mathf.Deg2Rad converts degrees to radians: at most maxRotation degrees of turn
 				// per second.
 				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,Mathf.Deg2Rad * maxRotation*Time.deltaTime,0);
 			}

@@ -36,7 +36,7 @@ public class Missile : Projectile
 				
 				Vector3 headingNormalized = heading.normalized;
 				
-				// 0.0174532925 converts degrees to radians, so it turns at most maxRotation
+				// Mathf.Deg2Rad converts degrees to radians, so it turns at most maxRotation
 				// degrees per second.
 				trans.forward = Vector3.RotateTowards(trans.forward, headingNormalized,Mathf.Deg2Rad * maxRotation*Time.deltaTime,0);
 			}
