@@ -104,7 +104,7 @@ public class CityIntroCutscenePhase : LevelPhase {
 		playerAnim.CrossFade("Cape_start");
 		yield return new WaitForSeconds(1f);
 		StartCoroutine(DoSlowDown(1f, 0.35f));
-		nudger.DoIT();
+		nudger.StartNudging();
 		yield return new WaitForSeconds(.8f);
 		player.PlayAsset(loadSound);
 		camShaker.SmoothShake(2f, 80, 2.6f);

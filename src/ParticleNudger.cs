@@ -16,7 +16,7 @@ public class ParticleNudger : MonoBehaviour{
 
 	
 	// Use this for initialization
-	public void DoIT() {
+	public void StartNudging() {
 		// Creates a new Particles with particleCount-amount of space in it
 		particles = new ParticleSystem.Particle[particleCount]; 
 		// Emitts particleCount amount of particles
@@ -25,7 +25,7 @@ public class ParticleNudger : MonoBehaviour{
 		StartCoroutine(DoNudge());
 	}
 	IEnumerator DoNudge() {
-		// Runs until the object is destroyed; calling DoIT again starts a second loop.
+		// Runs until the object is destroyed; calling StartNudging again starts a second loop.
 		while(true) {
 			int count = particleSys.GetParticles(particles); //gets the particle
 			for (int i = 0; i < count; i++) {
