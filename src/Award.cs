@@ -21,7 +21,7 @@ public class Award
 	/// 120 and time 75 give the 90 award. Returns null when the list is empty or the time is too
 	/// slow.
 	/// </summary>
-	public static Award HightestAward(List<Award> awards, float raceTime)
+	public static Award HighestAward(List<Award> awards, float raceTime)
 	{
 		float maxTime = float.PositiveInfinity;
 		int maxIdx = -1;

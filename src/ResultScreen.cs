@@ -189,7 +189,7 @@ public class ResultScreen : InterfaceScreen {
 
 		if (SessionManager.currentChallenge == null) {
 			// Awards are judged on the shown race time, in seconds (TRAVEL_TIME is 0 once stopped).
-			Award highestAward = Award.HightestAward(awards, TravelData.LAST_TRAVEL_TIME_IN_MS / 1000f);
+			Award highestAward = Award.HighestAward(awards, TravelData.LAST_TRAVEL_TIME_IN_MS / 1000f);
 			if (highestAward == null) {
 				award1 =  Localization.Translate("no_award").ToUpper();
 			} else {
