@@ -92,11 +92,19 @@ public class Chopper : MonoBehaviour
 	{
 		ResetChopper();
 		StopAllCoroutines();
-		// A cutscene stopped midway leaves its slow-down and camera blend; both are undone here.
-		TimeManager.RemoveTimeModifier(this);
-		traveller.GetComponent<CamSwitcher>().StopCoroutine("BlendToObjectImpl");
-		traveller.GetComponent<CamSwitcher>().UndoBlend();
+		UndoCutscene();
 		GameEvents.instance.bossLeft.Invoke();
+	}
+	
+	/// <summary>
+	/// A cutscene stopped midway leaves its slow-down and camera blend; both are undone here.
+	/// </summary>
+	private void UndoCutscene()
+	{
+		TimeManager.RemoveTimeModifier(this);
+		CamSwitcher camSwitcher = traveller.GetComponent<CamSwitcher>();
+		camSwitcher.StopCoroutine("BlendToObjectImpl");
+		camSwitcher.UndoBlend();
 	}
 	
 	private void HandleCallChopperForwards()
@@ -117,9 +125,7 @@ public class Chopper : MonoBehaviour
 		// Stops any running approach, barrage or cutscene so a new signal restarts the sequence
 		// cleanly; the cutscene's slow-down and camera blend are undone.
 		StopAllCoroutines();
-		TimeManager.RemoveTimeModifier(this);
-		traveller.GetComponent<CamSwitcher>().StopCoroutine("BlendToObjectImpl");
-		traveller.GetComponent<CamSwitcher>().UndoBlend();
+		UndoCutscene();
 		
 		transform.LookAt(traveller.transform);
 		// InitializePosition overwrites this rotation with a LookAt, so the tilt does not survive.
