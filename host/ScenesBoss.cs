@@ -398,17 +398,20 @@ public class HostLog : MonoBehaviour
 		}
 		foreach (Object o in Object.FindObjectsOfType(typeof(EnableTriggerOnXRay)))
 			if (((Component)o).collider.enabled && seen.Add(o)) Log("x-ray revealed a hidden pickup" + Distance(((Component)o).transform));
-		if (player != null && heat != player.heatVision.isActive) Log("heat vision " + (player.heatVision.isActive ? "on" : "off") + ", specials left " + player.specialsLeft);
-		heat = player != null && player.heatVision.isActive;
-		if (player != null && player.xray != null && xrayLook != player.xray.xrayScripts[0].enabled)
-			Log(string.Format("x-ray look {0}: {1} {2}, {3} {4}, low-pass {5}", player.xray.xrayScripts[0].enabled ? "on" : "off",
-				player.xray.xrayScripts[0].GetType().Name, player.xray.xrayScripts[0].enabled ? "on" : "off",
+		bool heating = player != null && player.heatVision.isActive;
+		if (player != null && heating != heat) Log("heat vision " + (heating ? "on" : "off") + ", specials left " + player.specialsLeft);
+		heat = heating;
+		bool look = player != null && player.xray != null && player.xray.xrayScripts[0].enabled;
+		if (player != null && player.xray != null && look != xrayLook)
+			Log(string.Format("x-ray look {0}: {1} {0}, {2} {3}, low-pass {4}", look ? "on" : "off", player.xray.xrayScripts[0].GetType().Name,
 				player.xray.normalScripts[0].GetType().Name, player.xray.normalScripts[0].enabled ? "on" : "off", player.xray.lowPass.enabled ? "on" : "off"));
-		xrayLook = player != null && player.xray != null && player.xray.xrayScripts[0].enabled;
-		if (!blink && GUI.drawn.Exists(d => d.image == "specialIconOverlay" && d.color.a > 0.05f)) Log("special icons blink: no specials while a boss is present, specials left " + player.specialsLeft);
-		blink = GUI.drawn.Exists(d => d.image == "specialIconOverlay" && d.color.a > 0.05f);
-		if (slow != Time.timeScale < 0.5f) Log((Time.timeScale < 0.5f ? "slow motion, time scale " + Time.timeScale : "time scale back to " + Time.timeScale) + ", camera at " + Pos(Camera.main.transform.position));
-		slow = Time.timeScale < 0.5f;
+		xrayLook = look;
+		bool blinking = GUI.drawn.Exists(d => d.image == "specialIconOverlay" && d.color.a > 0.05f);
+		if (blinking && !blink) Log("special icons blink: no specials while a boss is present, specials left " + player.specialsLeft);
+		blink = blinking;
+		bool slowed = Time.timeScale < 0.5f;
+		if (slowed != slow) Log((slowed ? "slow motion, time scale " + Time.timeScale : "time scale back to " + Time.timeScale) + ", camera at " + Pos(Camera.main.transform.position));
+		slow = slowed;
 
 		if (Time.realtimeSinceStartup < nextMusic) return;
 		nextMusic = Time.realtimeSinceStartup + 0.25f;
