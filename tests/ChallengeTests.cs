@@ -74,8 +74,9 @@ public class ChallengeTests
 		{
 			SessionManagerBase.Login();
 			Play.RunUntil(() => SessionManager.currentUserData != null);
-			// The main menu's challengers bar loads the list on login: that answer must not land after a test's own.
-			if (manager.currentScreen is MainMenu) Play.RunUntil(() => SessionManager.challenges != null);
+			// The main menu's challengers bar and challenge screen load the list on login: those answers must not land
+			// after a test's own, so every request is answered and handled first.
+			if (manager.currentScreen is MainMenu) { Play.RunUntil(() => SessionManager.challenges != null && WWW.pending == 0); Play.Frames(2); }
 		}
 		return manager;
 	}
